@@ -500,6 +500,7 @@ namespace OnlyOne
                 textBox[i].MouseDown += new MouseEventHandler(this.textBox_MouseDown);
                 textBox[i].MouseUp += new MouseEventHandler(this.textBox_MouseUp);
                 textBox[i].KeyDown += new KeyEventHandler(this.textBox_KeyDown);
+                textBox[i].PreviewKeyDown += new PreviewKeyDownEventHandler(this.textBox_PreviewKeyDown);
                 textBox[i].KeyUp += new KeyEventHandler(this.textBox_KeyUp);
                 textBox[i].TextChanged += new EventHandler(this.textBox_TextChanged);
             }

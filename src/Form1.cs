@@ -14,7 +14,8 @@ namespace OnlyOne
         int timeCount, currentIndex, shiftIndex;
         int cvMode, redoCount, cvCount, turnOver, printPage;
         int leftMargin, rightMargin, topMargin, bottomMargin;
-        public static int gridDimensionX, gridDimensionY, placeMode, undoCount;
+        public int gridDimensionX, gridDimensionY;
+        public static int placeMode, undoCount;
         double cellSize, formWidth, formHeight;
         List<int> buttonEnabled;
         List<int[]> cvData;
@@ -516,6 +517,14 @@ namespace OnlyOne
                     textBox[currentIndex].BackColor = highlightColor;
                 }
             }
+        }
+
+        // TextBox_PreviewKeyDown
+        private void textBox_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
+        {
+            // The arrow keys would move the focus to a button; as input keys they reach
+            // textBox_KeyDown, which moves the cell cursor.
+            e.IsInputKey = e.KeyCode >= Keys.Left && e.KeyCode <= Keys.Down;
         }
 
         // TextBox_KeyUp

@@ -1002,4 +1002,20 @@ namespace OnlyOne
             }
         }
     }
+
+    // Handlers that a worker thread hands back to the UI thread through Invoke.
+    delegate void FollowPlaceNumberDelegate();
+    delegate void FollowSolvePuzzleDelegate(List<int[]> list);
+    delegate void SetStatusLabelDelegate(int flags, string str);
+
+    static class Program
+    {
+        [STAThread]
+        static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.Run(new Form1());
+        }
+    }
 }
