@@ -18,6 +18,19 @@ namespace OnlyOne.Tests
             Ui.WaitFor(() => Form1.placeMode == 3);
         }
 
+        // The solution of Ui.Puzzle, the only one.
+        static readonly List<int> Solution = new List<int> { 2, 8, 10, 12, 20, 21, 25, 34, 35, 37, 39, 48 };
+
+        /// <summary>Loads Ui.Puzzle from a file, which starts play with its solution known.</summary>
+        static void PlayPuzzle(Form1 form)
+        {
+            string file = Path.Combine(Ui.DataFolder, "puzzle.txt");
+            Directory.CreateDirectory(Ui.DataFolder);
+            File.WriteAllLines(file, Ui.Puzzle);
+            Ui.Answer(() => Ui.Tool(form, 0).PerformClick(), Ui.FileName(file));
+            Ui.WaitIdle(form);
+        }
+
         static List<int> Coloured()
         {
             return Enumerable.Range(0, Form1.textBox.Length).Where(i => Form1.textBox[i].BackColor == Form1.backColor).ToList();
@@ -75,7 +88,7 @@ namespace OnlyOne.Tests
                 Assert.Equal(3, Form1.placeMode);
                 Assert.Equal("入力出題(&M)", Ui.Button(form, 1).Text);
                 Assert.Equal("", Ui.Status(form, 1));
-                Assert.Equal(new[] { 2, 8, 10, 12, 20, 21, 25, 34, 35, 37, 39, 48 }, Ui.Shaded(Ui.Get<bool[,]>(form, "orgHide")));
+                Assert.Equal(Solution, Ui.Shaded(Ui.Get<bool[,]>(form, "orgHide")));
                 Assert.Empty(Ui.Shaded(Ui.Get<bool[,]>(form, "isHide")));
             }
         }
@@ -83,7 +96,6 @@ namespace OnlyOne.Tests
         [Fact]
         public void PatternPuzzleRejectsEmptyAndBadPatternsThenFillsNumbersForIt()
         {
-            int[] pattern = { 2, 8, 10, 12, 20, 21, 25, 34, 35, 37, 39, 48 };
             using (Form1 form = Ui.Open())
             {
                 Ui.Click(form, 2);
@@ -95,11 +107,11 @@ namespace OnlyOne.Tests
 
                 Ui.ClickCell(0);
                 Ui.ClickCell(1);
-                foreach (int cell in pattern)
+                foreach (int cell in Solution)
                     Ui.ClickCell(cell);
                 Ui.Click(form, 2);
                 Ui.WaitFor(() => Form1.placeMode == 3);
-                Assert.Equal(pattern, Ui.Shaded(Ui.Get<bool[,]>(form, "orgHide")));
+                Assert.Equal(Solution, Ui.Shaded(Ui.Get<bool[,]>(form, "orgHide")));
                 Assert.All(Form1.textBox, cell => Assert.InRange(int.Parse(cell.Text), 1, 7));
                 Assert.Empty(Coloured());
             }
@@ -110,19 +122,18 @@ namespace OnlyOne.Tests
         {
             using (Form1 form = Ui.Open())
             {
-                Play(form);
-                List<int> solution = Ui.Shaded(Ui.Get<bool[,]>(form, "orgHide"));
-                Ui.ClickCell(solution[0]);
-                Assert.Equal(Form1.lineColor, Form1.textBox[solution[0]].ForeColor);
-                Ui.ClickCell(solution[0]);
-                Assert.Equal(Color.Transparent, Form1.textBox[solution[0]].BackColor);
+                PlayPuzzle(form);
+                Ui.ClickCell(Solution[0]);
+                Assert.Equal(Form1.lineColor, Form1.textBox[Solution[0]].ForeColor);
+                Ui.ClickCell(Solution[0]);
+                Assert.Equal(Color.Transparent, Form1.textBox[Solution[0]].BackColor);
 
-                foreach (int cell in solution.Take(solution.Count - 1))
+                foreach (int cell in Solution.Take(Solution.Count - 1))
                     Ui.ClickCell(cell);
                 Assert.True(Ui.Get<System.Windows.Forms.Timer>(form, "timer1").Enabled);
-                Assert.Equal(new[] { "正解" }, Ui.Answer(() => Ui.ClickCell(solution.Last()), Ui.Reply(DialogResult.OK)));
+                Assert.Equal(new[] { "正解" }, Ui.Answer(() => Ui.ClickCell(Solution.Last()), Ui.Reply(DialogResult.OK)));
                 Assert.False(Ui.Get<System.Windows.Forms.Timer>(form, "timer1").Enabled);
-                Assert.Equal(solution, Coloured());
+                Assert.Equal(Solution, Coloured());
             }
         }
 
@@ -131,29 +142,31 @@ namespace OnlyOne.Tests
         {
             using (Form1 form = Ui.Open())
             {
-                Play(form);
-                List<int> solution = Ui.Shaded(Ui.Get<bool[,]>(form, "orgHide"));
+                PlayPuzzle(form);
                 Ui.Click(form, 4);
                 Ui.WaitIdle(form);
                 Assert.NotEmpty(Coloured());
-                Assert.Subset(new HashSet<int>(solution), new HashSet<int>(Coloured()));
+                Assert.Subset(new HashSet<int>(Solution), new HashSet<int>(Coloured()));
                 Assert.Equal("", Ui.Status(form, 1));
             }
         }
 
         [Fact]
-        public void SolveAllShowsTheGeneratorsOwnSolutionFromAnUnshadedBoard()
+        public void SolveAllShowsTheSolutionFromAnUnshadedBoard()
         {
             using (Form1 form = Ui.Open())
             {
                 Play(form);
-                List<int> generated = Ui.Shaded(Ui.Get<bool[,]>(form, "orgHide"));
-                Ui.ClickCell(Enumerable.Range(0, 49).First(i => !generated.Contains(i)));
+                Ui.ClickCell(0);
+                Ui.ClickCell(1);
                 Ui.Click(form, 5);
                 Ui.WaitIdle(form);
-                Assert.Equal(generated, Ui.Shaded(Ui.Get<bool[,]>(form, "isHide")));
-                Assert.Equal(generated, Coloured());
+                List<int> solution = Ui.Shaded(Ui.Get<bool[,]>(form, "isHide"));
+                Assert.True((bool)Ui.Call(form, "IsAllSolved"));
+                Assert.Equal(solution, Coloured());
+                Assert.Equal(solution, Ui.Shaded(Ui.Get<bool[,]>(form, "orgHide")));
                 Assert.False(Ui.Button(form, 5).Enabled);
+                Assert.Equal("", Ui.Status(form, 1));
             }
         }
 
@@ -162,12 +175,11 @@ namespace OnlyOne.Tests
         {
             using (Form1 form = Ui.Open())
             {
-                Play(form);
-                List<int> solution = Ui.Shaded(Ui.Get<bool[,]>(form, "orgHide"));
+                PlayPuzzle(form);
                 Ui.Click(form, 4);
                 Ui.WaitIdle(form);
                 List<int> hint = Coloured();
-                int move = solution.First(i => !hint.Contains(i));
+                int move = Solution.First(i => !hint.Contains(i));
                 Ui.ClickCell(move);
 
                 Ui.Click(form, 7);
@@ -240,13 +252,21 @@ namespace OnlyOne.Tests
         }
 
         [Fact]
-        public void PrintLeavesAPdfPageAndPreviewShowsTheBoard()
+        public void PageSetupIsKeptAndPrintLeavesAPdfPageAndPreviewShowsTheBoard()
         {
             string pdf = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "PDF");
             int before = Directory.Exists(pdf) ? Directory.GetFiles(pdf, "*.pdf").Length : 0;
             using (Form1 form = Ui.Open())
             {
                 Play(form);
+                Ui.Answer(() => Ui.Tool(form, 2).PerformClick(), dialog =>
+                {
+                    dialog.Controls.OfType<GroupBox>().SelectMany(box => box.Controls.OfType<RadioButton>())
+                        .First(radio => radio.Text == "L&andscape").Checked = true;
+                    Ui.Press("OK")(dialog);
+                });
+                Assert.True(Ui.Get<bool>(form, "landScape"));
+                Assert.Equal(118, Ui.Get<int>(form, "leftMargin"));
                 Ui.Answer(() => Ui.Tool(form, 3).PerformClick(), dialog =>
                 {
                     Assert.IsType<PrintPreviewDialog>(dialog);
