@@ -99,7 +99,6 @@ namespace OnlyOne
                 else
                     this.button[i].Visible = false;
                 this.button[i].Size = new Size(i < 3 ? 112 : (i < 7 ? 92 : (i < 11 ? 76 : 24)), 23);
-                this.button[i].Padding = Padding.Empty;
                 this.button[i].UseVisualStyleBackColor = true;
                 // The start state is the idle one: making a puzzle and the menu only.
                 this.button[i].Enabled = (i < 3 || i == 10);
