@@ -162,10 +162,16 @@ namespace OnlyOne.Tests
                     waiting.Add(dialog);
                     continue;
                 }
-                FieldInfo message = dialog.GetType().GetField("msgbox_text", All);
-                unanswered = message != null ? (string)message.GetValue(dialog) : dialog.Text;
+                unanswered = TextOf(dialog);
                 dialog.DialogResult = DialogResult.Cancel;
             }
+        }
+
+        /// <summary>A message box's message (Mono keeps it in msgbox_text), else the title.</summary>
+        static string TextOf(Form dialog)
+        {
+            FieldInfo message = dialog.GetType().GetField("msgbox_text", All);
+            return message != null ? (string)message.GetValue(dialog) : dialog.Text;
         }
 
         public static void Pump(int milliseconds)
@@ -214,8 +220,7 @@ namespace OnlyOne.Tests
                 Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible && !seen.Contains(f));
                 if (dialog == null || texts.Count >= answers.Length) return;
                 seen.Add(dialog);
-                FieldInfo message = dialog.GetType().GetField("msgbox_text", All);
-                texts.Add(message != null ? (string)message.GetValue(dialog) : dialog.Text);
+                texts.Add(TextOf(dialog));
                 answers[texts.Count - 1](dialog);
             };
             timer.Start();
