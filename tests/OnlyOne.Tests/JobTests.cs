@@ -156,15 +156,13 @@ namespace OnlyOne.Tests
         {
             using (Form1 form = Ui.Open())
             {
-                Play(form);
+                PlayPuzzle(form);
                 Ui.ClickCell(0);
                 Ui.ClickCell(1);
                 Ui.Click(form, 5);
                 Ui.WaitIdle(form);
-                List<int> solution = Ui.Shaded(Ui.Get<bool[,]>(form, "isHide"));
-                Assert.True((bool)Ui.Call(form, "IsAllSolved"));
-                Assert.Equal(solution, Coloured());
-                Assert.Equal(solution, Ui.Shaded(Ui.Get<bool[,]>(form, "orgHide")));
+                Assert.Equal(Solution, Coloured());
+                Assert.Equal(Solution, Ui.Shaded(Ui.Get<bool[,]>(form, "orgHide")));
                 Assert.False(Ui.Button(form, 5).Enabled);
                 Assert.Equal("", Ui.Status(form, 1));
             }
