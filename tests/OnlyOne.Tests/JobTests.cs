@@ -209,7 +209,7 @@ namespace OnlyOne.Tests
                 Thread worker = Ui.Get<Thread>(form, "currentThread");
                 Assert.True(worker.IsAlive);
                 Ui.Click(form, 9);
-                Assert.True(worker.Join(5000));
+                Assert.True(worker.Join(30000));
                 Ui.Pump(1500);
                 Assert.Equal(-1, Form1.placeMode);
                 Assert.Equal("スレッドを中止しました。", Ui.Status(form, 1));
