@@ -26,6 +26,16 @@ namespace OnlyOne
                 MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == DialogResult.OK ? 0 : 1;
         }
 
+        /// <summary>Shows a save or open dialog for puzzle files in the data folder, made if missing.</summary>
+        private DialogResult ShowFileDialog(FileDialog dlg)
+        {
+            dlg.Filter = "パズルファイル (*.txt)|*.txt|すべてのファイル (*.*)|*.*";
+            dlg.FileName = lastFile;
+            Directory.CreateDirectory(currentDirectry);
+            dlg.InitialDirectory = currentDirectry;
+            return dlg.ShowDialog();
+        }
+
         /// <summary>
         /// Writes the board to a file in the data folder, one row a line with the numbers
         /// separated by commas; false when cancelled or failed.
@@ -33,13 +43,9 @@ namespace OnlyOne
         private bool ExportData()
         {
             SaveFileDialog dlg = new SaveFileDialog();
-            dlg.Filter = "パズルファイル (*.txt)|*.txt|すべてのファイル (*.*)|*.*";
-            dlg.FileName = lastFile;
             try
             {
-                Directory.CreateDirectory(currentDirectry);
-                dlg.InitialDirectory = currentDirectry;
-                if (dlg.ShowDialog() != DialogResult.OK)
+                if (ShowFileDialog(dlg) != DialogResult.OK)
                     return false;
                 string[] lines = new string[gridDimensionY];
                 string[] row = new string[gridDimensionX];
@@ -71,14 +77,10 @@ namespace OnlyOne
         {
             if (!saveData && ConfirmSaveData(1) == 1) return;
             OpenFileDialog dlg = new OpenFileDialog();
-            dlg.Filter = "パズルファイル (*.txt)|*.txt|すべてのファイル (*.*)|*.*";
-            dlg.FileName = lastFile;
             List<string[]> rows = new List<string[]>();
             try
             {
-                Directory.CreateDirectory(currentDirectry);
-                dlg.InitialDirectory = currentDirectry;
-                if (dlg.ShowDialog() != DialogResult.OK)
+                if (ShowFileDialog(dlg) != DialogResult.OK)
                     return;
                 foreach (string line in File.ReadAllLines(dlg.FileName))
                     if (line.Trim().Length > 0)
