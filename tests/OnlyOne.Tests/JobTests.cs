@@ -12,12 +12,6 @@ namespace OnlyOne.Tests
     /// <summary>One test a job, each started as a user starts it.</summary>
     public class JobTests
     {
-        static void Play(Form1 form)
-        {
-            Ui.Click(form, 0);
-            Ui.WaitFor(() => Form1.placeMode == 3);
-        }
-
         // The solution of Ui.Puzzle, the only one.
         static readonly List<int> Solution = new List<int> { 2, 8, 10, 12, 20, 21, 25, 34, 35, 37, 39, 48 };
 
@@ -229,7 +223,7 @@ namespace OnlyOne.Tests
             string[] numbers;
             using (Form1 form = Ui.Open())
             {
-                Play(form);
+                Ui.Play(form);
                 numbers = Ui.Numbers(form);
                 Ui.Answer(() => Ui.Tool(form, 1).PerformClick(), Ui.FileName(file));
                 Assert.Equal(numbers, File.ReadAllLines(file));
@@ -256,7 +250,7 @@ namespace OnlyOne.Tests
             int before = Directory.Exists(pdf) ? Directory.GetFiles(pdf, "*.pdf").Length : 0;
             using (Form1 form = Ui.Open())
             {
-                Play(form);
+                Ui.Play(form);
                 Ui.Answer(() => Ui.Tool(form, 2).PerformClick(), dialog =>
                 {
                     dialog.Controls.OfType<GroupBox>().SelectMany(box => box.Controls.OfType<RadioButton>())
@@ -335,7 +329,7 @@ namespace OnlyOne.Tests
             File.Delete(file);
             using (Form1 form = Ui.Open())
             {
-                Play(form);
+                Ui.Play(form);
                 List<string> asked = Ui.Answer(() => Ui.Tool(form, 8).PerformClick(), Ui.Reply(DialogResult.Cancel));
                 Assert.StartsWith("現在のパズルは保存されていません。保存しますか", asked[0]);
                 Assert.False(form.IsDisposed);

@@ -144,8 +144,7 @@ namespace OnlyOne.Tests
             string file = Path.Combine(Ui.DataFolder, "bad.txt");
             using (Form1 form = Ui.Open())
             {
-                Ui.Click(form, 0);
-                Ui.WaitFor(() => Form1.placeMode == 3);
+                Ui.Play(form);
                 string[] numbers = Ui.Numbers(form);
                 foreach (string[] bad in new[] { new[] { "1,2,3", "3,1" }, new[] { "1,2", "2,3" }, new[] { "1,x", "2,1" } })
                 {

@@ -97,6 +97,13 @@ namespace OnlyOne.Tests
             Pump(10);
         }
 
+        /// <summary>自動出題, then waits for play.</summary>
+        public static void Play(Form1 form)
+        {
+            Click(form, 0);
+            WaitFor(() => Form1.placeMode == 3);
+        }
+
         public static void ClickCell(int index)
         {
             MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0);
