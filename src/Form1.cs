@@ -229,8 +229,11 @@ namespace OnlyOne
             if (placeMode != 1 && placeMode != 4) return;
             if (placeMode == 1) {
                 // Clearing a cell with Delete raises this event with empty text, and that empty
-                // text is neither checked nor stored.
-                if (textBox[currentIndex].Text.Equals(string.Empty)) return;
+                // text is stored without any check.
+                if (textBox[currentIndex].Text.Equals(string.Empty)) {
+                    currentData[currentIndex % gridDimensionX, currentIndex / gridDimensionX] = string.Empty;
+                    return;
+                }
                 // 整合性チェック
                 if (!textChanged) {
                     if (cvMode == 0) {

@@ -373,6 +373,7 @@ namespace OnlyOne.Tests
                 Assert.Equal("3", Form1.textBox[7].Text);
                 Ui.PressKey(Form1.textBox[7], Keys.Delete);
                 Assert.Equal("", Form1.textBox[7].Text);
+                Assert.Equal("", Ui.Get<string[,]>(form, "currentData")[0, 1]);
             }
         }
     }

@@ -76,6 +76,21 @@ namespace OnlyOne.Tests
         }
 
         [Fact]
+        public void HandMadePuzzleWithAClearedCellIsNotFinished()
+        {
+            using (Form1 form = Ui.Open())
+            {
+                Ui.Click(form, 1);
+                Ui.Type(form, Ui.Puzzle);
+                Ui.ClickCell(0);
+                Ui.PressKey(Form1.textBox[0], Keys.Delete);
+                List<string> warning = Ui.Answer(() => Ui.Click(form, 1), Ui.Reply(DialogResult.OK));
+                Assert.StartsWith("出題を完了するには空白マスをすべて埋める必要があります。", warning[0]);
+                Assert.Equal(1, Form1.placeMode);
+            }
+        }
+
+        [Fact]
         public void SecondAdjacentPairOfANumberInALineIsRefused()
         {
             using (Form1 form = Ui.Open())
