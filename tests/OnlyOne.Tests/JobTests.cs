@@ -19,7 +19,6 @@ namespace OnlyOne.Tests
         static void PlayPuzzle(Form1 form)
         {
             string file = Path.Combine(Ui.DataFolder, "puzzle.txt");
-            Directory.CreateDirectory(Ui.DataFolder);
             File.WriteAllLines(file, Ui.Puzzle);
             Ui.Answer(() => Ui.Tool(form, 0).PerformClick(), Ui.FileName(file));
             Ui.WaitIdle(form);

@@ -28,7 +28,7 @@ namespace OnlyOne.Tests
             "5,4,4,7,6,3,1", "6,3,2,4,4,4,7", "4,5,1,3,2,7,1", "2,1,4,5,4,6,2",
             "2,3,6,1,7,5,1", "2,7,4,4,4,1,6", "1,2,3,6,5,4,7" };
 
-        public static string DataFolder = Path.Combine(Path.GetTempPath(), "OnlyOne.Tests");
+        public static string DataFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "OnlyOne.Tests")).FullName;
 
         public static ApplicationSettingsBase Settings
         {
