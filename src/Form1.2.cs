@@ -771,11 +771,11 @@ namespace OnlyOne {
 				Invoke(followSolvePuzzleDelegate, new object[] { addCell });
 				Invoke(setStatusLabelDelegate, new object[] { 1, "" });
 			} else {
-				// The search below may change isHide freely. orgHide holds the board state and
-				// restores it afterwards.
-				Array.Copy(isHide, orgHide, isHide.Length);
+				// The search below may change isHide freely. A copy holds the board state and
+				// restores it afterwards, so orgHide keeps the puzzle's pattern.
+				bool[,] savedHide = (bool[,])isHide.Clone();
 				addCell = IterativelySolvePuzzle();
-				Array.Copy(orgHide, isHide, isHide.Length);
+				Array.Copy(savedHide, isHide, isHide.Length);
 				// Exactly one candidate that can be shaded on its own is accepted. More than one
 				// means the solution is not unique, and none means no progress.
 				if (addCell.Count == 1 && FreeCell(addCell[0][0], addCell[0][1])) {
@@ -796,8 +796,9 @@ namespace OnlyOne {
 
 		// 作問支援ソルバー
 		private void button4_Click(object sender, EventArgs e) {
+			if (currentThread != null && currentThread.IsAlive) { return; }
 			// Undo entries past the current position are dropped before new steps are appended.
-			if (undoCount < cvData.Count - 1) { cvData.RemoveRange(undoCount, cvData.Count - undoCount); }
+			if (undoCount < cvData.Count) { cvData.RemoveRange(undoCount, cvData.Count - undoCount); }
 			quitProcess = false;
 			currentThread = new Thread(new ThreadStart(SolvePuzzle));
 			currentThread.Start();

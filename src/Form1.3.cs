@@ -33,13 +33,13 @@ namespace OnlyOne
                 else
                 {
                     // 初期状態の隠す取り組みだけにする
-                    Array.Copy(isHide, orgHide, isHide.Length);
+                    bool[,] savedHide = (bool[,])isHide.Clone();
 
                     // 論理的に1手ずつ
                     list = IterativelySolvePuzzle();
 
                     // 隠す取り組みを戻す
-                    Array.Copy(orgHide, isHide, isHide.Length);
+                    Array.Copy(savedHide, isHide, isHide.Length);
 
                     // A single result is taken as the next move only when FreeCell also accepts
                     // that cell; otherwise the loop stops and reports.
@@ -292,11 +292,10 @@ namespace OnlyOne
                                                 {
                                                     bool flag2 = false;
 
-                                                    // orgHide is overwritten here with the state before
-                                                    // this trial, so a recursive call replaces the copy
-                                                    // its caller saved; the caller restores from it when
-                                                    // the trial ends.
-                                                    Array.Copy(isHide, orgHide, isHide.Length);
+                                                    // Each trial keeps its own copy of the state before
+                                                    // it, so a recursive call cannot replace it; the
+                                                    // board is restored from it when the trial ends.
+                                                    bool[,] trialHide = (bool[,])isHide.Clone();
 
                                                     isHide[list2[l], i] = true;
                                                     
@@ -333,7 +332,7 @@ namespace OnlyOne
 
                                                     // Restores the board saved before the trial, so each
                                                     // candidate is tried from the same starting state.
-                                                    Array.Copy(orgHide, isHide, isHide.Length);
+                                                    Array.Copy(trialHide, isHide, isHide.Length);
                                                 }
                                             }
                                             // Only one workable candidate among the duplicates

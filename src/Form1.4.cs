@@ -808,9 +808,8 @@ namespace OnlyOne
                             }
                         }
                         // This is the mirrored layout: the matching tiles sit down and to the
-                        // left. x > 1 is required here, so column 1 is never tested even though x
-                        // - 1 would be in range.
-                        if (!squareChecked && x > 1 && this.currentData[x, y + 1].Equals(this.currentData[x, y])
+                        // left, so x > 0 keeps x - 1 in range.
+                        if (!squareChecked && x > 0 && this.currentData[x, y + 1].Equals(this.currentData[x, y])
                         && this.currentData[x - 1, y + 1].Equals(this.currentData[x, y])
                         && !this.currentData[x - 1, y].Equals(this.currentData[x, y])
                         && !this.isHide[x - 1, y]

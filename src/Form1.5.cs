@@ -720,14 +720,9 @@ namespace OnlyOne
         /// </summary>
         public bool QuitProcess(bool exit)
         {
-            if (currentThread != null && currentThread.IsAlive)
-                currentThread.Abort();
-
-            this.quitProcess = true;
             this.Cursor = System.Windows.Forms.Cursors.Arrow;
             if (exit)
             {
-                this.EnableTimer(false);
                 if (!saveData)
                 {
                     int confirm = ConfirmSaveData(0);
@@ -741,7 +736,14 @@ namespace OnlyOne
                             return false;
                     }
                 }
+                this.EnableTimer(false);
             }
+
+            // A running job is stopped only once the save question has not cancelled the quit.
+            if (currentThread != null && currentThread.IsAlive)
+                currentThread.Abort();
+
+            this.quitProcess = true;
 
             if (!exit)
             {

@@ -198,6 +198,7 @@ namespace OnlyOne
             optionDlg = new OptionDlg(this);
             AddOwnedForm(optionDlg);
             optionDlg.ShowDialog();
+            optionDlg.Dispose();
         }
 
         // 処理中断
@@ -228,10 +229,12 @@ namespace OnlyOne
             // both modes, and the checks below it run only in mode 1.
             if (placeMode != 1 && placeMode != 4) return;
             if (placeMode == 1) {
-                // Clearing a cell with Delete raises this event with empty text, and that empty
-                // text is stored without any check.
+                // Clearing a cell with Delete raises this event with empty text. That empty text is
+                // stored without any check, and keyboard-style entry records it as an undo step.
                 if (textBox[currentIndex].Text.Equals(string.Empty)) {
+                    prevData = currentData[currentIndex % gridDimensionX, currentIndex / gridDimensionX];
                     currentData[currentIndex % gridDimensionX, currentIndex / gridDimensionX] = string.Empty;
+                    if (cvMode == 0) TextVerified(1);
                     return;
                 }
                 // 整合性チェック

@@ -479,9 +479,7 @@ namespace OnlyOne
                                                     if (rand.Next(2) == 1)
                                                     {
                                                         currentData[x, y] = currentData[x, y + 1];
-                                                        // This line assigns the cell to itself, so (x+1,
-                                                        // y+1) keeps whatever value it had.
-                                                        currentData[x + 1, y + 1] = currentData[x + 1, y + 1];
+                                                        currentData[x + 1, y + 1] = currentData[x + 1, y];
                                                         currentData[x + 2, y] = currentData[x + 2, y + 1];
                                                         continue;
                                                     }

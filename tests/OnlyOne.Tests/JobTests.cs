@@ -136,11 +136,28 @@ namespace OnlyOne.Tests
             using (Form1 form = Ui.Open())
             {
                 PlayPuzzle(form);
-                Ui.Click(form, 4);
+                // A second click while the first hint still runs is ignored: one step, one undo.
+                Ui.Button(form, 4).PerformClick();
+                Ui.Button(form, 4).PerformClick();
                 Ui.WaitIdle(form);
                 Assert.NotEmpty(Coloured());
                 Assert.Subset(new HashSet<int>(Solution), new HashSet<int>(Coloured()));
                 Assert.Equal("", Ui.Status(form, 1));
+                Ui.Click(form, 7);
+                Assert.Empty(Coloured());
+                Assert.False(Ui.Button(form, 7).Enabled);
+
+                // After a wrong move the hints run into the search, which leaves the board as
+                // shown and the puzzle's pattern as it was.
+                Ui.ClickCell(14);
+                for (int i = 0; i < 20 && Ui.Status(form, 1) == ""; i++)
+                {
+                    Ui.Click(form, 4);
+                    Ui.WaitIdle(form);
+                }
+                Assert.Equal("解答不可", Ui.Status(form, 1));
+                Assert.Equal(Coloured(), Ui.Shaded(Ui.Get<bool[,]>(form, "isHide")));
+                Assert.Equal(Solution, Ui.Shaded(Ui.Get<bool[,]>(form, "orgHide")));
             }
         }
 
@@ -167,6 +184,9 @@ namespace OnlyOne.Tests
             using (Form1 form = Ui.Open())
             {
                 PlayPuzzle(form);
+                // A move undone before the hint is dropped from the history.
+                Ui.ClickCell(0);
+                Ui.Click(form, 7);
                 Ui.Click(form, 4);
                 Ui.WaitIdle(form);
                 List<int> hint = Coloured();
@@ -373,6 +393,8 @@ namespace OnlyOne.Tests
                 Ui.PressKey(Form1.textBox[7], Keys.Delete);
                 Assert.Equal("", Form1.textBox[7].Text);
                 Assert.Equal("", Ui.Get<string[,]>(form, "currentData")[0, 1]);
+                Ui.Click(form, 7);
+                Assert.Equal("3", Form1.textBox[7].Text);
             }
         }
     }
