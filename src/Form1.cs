@@ -355,9 +355,11 @@ namespace OnlyOne
                 x = currentIndex % gridDimensionX;
                 y = currentIndex / gridDimensionX;
                 // An entry is added only when the value really changed. It holds {x, y, previous
-                // value}, with -1 standing for an empty cell.
+                // value}, with -1 standing for an empty cell. The entries that undo stepped back
+                // over are dropped first.
                 if (cvMode == 0 && !prevData.Equals(currentData[x, y])) {
                     int preData = prevData.Equals(string.Empty) ? -1 : int.Parse(prevData);
+                    if (cvCount + 1 < cvData.Count) cvData.RemoveRange(cvCount + 1, cvData.Count - cvCount - 1);
                     cvData.Add(new int[3] { x, y, preData });
                     cvCount = cvData.Count - 1;
                 }
@@ -412,13 +414,17 @@ namespace OnlyOne
                     isHide[x, y] = true;
                 }
                 // Mode 2 records {x, y, hidden}. Mode 3 also stores the previous cvCount and sets
-                // undoCount to the list length.
+                // undoCount to the list length. A new click first drops the entries that undo
+                // stepped back over, so redo ends there.
                 if (placeMode == 2) {
+                    if (cvCount + 1 < cvData.Count) cvData.RemoveRange(cvCount + 1, cvData.Count - cvCount - 1);
+                    EnableButton(8, false);
                     cvData.Add(new int[3] { x, y, (isHide[x, y] ? 1 : 0) });
                     cvCount = cvData.Count - 1;
                 }
                 else if (placeMode == 3)
                 {
+                    if (undoCount < cvData.Count) cvData.RemoveRange(undoCount, cvData.Count - undoCount);
                     cvData.Add(new int[4] { x, y, (isHide[x, y] ? 1 : 0), cvCount });
                     ++cvCount;
                     undoCount = cvData.Count;

@@ -200,6 +200,13 @@ namespace OnlyOne.Tests
                 Assert.False(Ui.Button(form, 7).Enabled);
                 Ui.Click(form, 8);
                 Assert.Equal(hint, Coloured());
+                // A new move after an undo ends the undone one.
+                Ui.ClickCell(move);
+                Ui.Click(form, 7);
+                Ui.Click(form, 7);
+                Assert.Empty(Coloured());
+                Ui.Click(form, 8);
+                Assert.Equal(hint, Coloured());
 
                 Ui.Click(form, 6);
                 Assert.Empty(Coloured());

@@ -118,6 +118,12 @@ namespace OnlyOne.Tests
                 Ui.Click(form, 8);
                 Assert.Equal("3,5,,,,,", Ui.Numbers(form)[0]);
                 Assert.False(Ui.Button(form, 8).Enabled);
+                // A new entry after an undo ends the undone one: it does not come back.
+                Ui.Click(form, 7);
+                Ui.Type(form, new[] { ",,4" });
+                Ui.Click(form, 7);
+                Ui.Click(form, 7);
+                Assert.Equal(",,,,,,", Ui.Numbers(form)[0]);
             }
             using (Form1 form = Ui.Open())
             {
@@ -130,6 +136,12 @@ namespace OnlyOne.Tests
                 Ui.Click(form, 8);
                 Assert.Equal(new[] { 0, 2 }, Ui.Shaded(Ui.Get<bool[,]>(form, "isHide")));
                 Assert.Equal(Form1.backColor, Form1.textBox[2].BackColor);
+                Ui.Click(form, 7);
+                Ui.ClickCell(4);
+                Assert.False(Ui.Button(form, 8).Enabled);
+                Ui.Click(form, 7);
+                Ui.Click(form, 7);
+                Assert.Empty(Ui.Shaded(Ui.Get<bool[,]>(form, "isHide")));
             }
         }
 
