@@ -10,50 +10,50 @@ namespace OnlyOne
     {
         /// <summary>
         /// Tries each cell of one line (a row when mode is 0, a column otherwise) as a hidden
-        /// candidate; list1 holds the varying coordinate and value the fixed one. Returns a single
-        /// pair route when exactly one qualifies, otherwise every single-cell route found.
+        /// candidate; positions holds the varying coordinate and line the fixed one. Returns a
+        /// single pair route when exactly one qualifies, otherwise every single-cell route found.
         /// </summary>
-        private List<int[]> GateDependentRoutePath(int mode, int value, List<int> list1, List<Point[]> pts)
+        private List<int[]> FindRouteClosingCells(int mode, int line, List<int> positions, List<Point[]> pairs)
         {
             bool isClosed;
-            List<Point[]> ptsLocal = new List<Point[]>();
+            List<Point[]> pairsCopy = new List<Point[]>();
             int x1, y1, x2, y2;
             List<int[]> routes = new List<int[]>();
             int n, p, m;
 
             // Pairs are only tried with three or more cells; with two or fewer the list stays
             // empty and the single-cell pass below runs.
-            if (list1.Count > 2)
+            if (positions.Count > 2)
             {
-                for (n = 0; n < list1.Count; n++)
+                for (n = 0; n < positions.Count; n++)
                 {
-                    x1 = (mode == 0 ? list1[n] : value);
-                    y1 = (mode == 0 ? value : list1[n]);
-                    // The last index wraps to list1[0], so with cells {a,b,c} the pairs tried are
-                    // a-b, b-c and c-a.
-                    if (n < list1.Count - 1)
+                    x1 = (mode == 0 ? positions[n] : line);
+                    y1 = (mode == 0 ? line : positions[n]);
+                    // The last index wraps to positions[0], so with cells {a,b,c} the pairs tried
+                    // are a-b, b-c and c-a.
+                    if (n < positions.Count - 1)
                     {
-                        x2 = (mode == 0 ? list1[n + 1] : value);
-                        y2 = (mode == 0 ? value : list1[n + 1]);
+                        x2 = (mode == 0 ? positions[n + 1] : line);
+                        y2 = (mode == 0 ? line : positions[n + 1]);
                     }
                     else
                     {
-                        x2 = (mode == 0 ? list1[0] : value);
-                        y2 = (mode == 0 ? value : list1[0]);
+                        x2 = (mode == 0 ? positions[0] : line);
+                        y2 = (mode == 0 ? line : positions[0]);
                     }
 
-                    // Both cells are hidden only for the IsClosedRoute1 check and are unhidden
+                    // Both cells are hidden only for the IsClosedRouteAt check and are unhidden
                     // again below, so isHide is back as it was on return.
                     this.isHide[x1, y1] = true;
                     this.isHide[x2, y2] = true;
 
-                    // A fresh copy of pts is passed for each pair, so anything IsClosedRoute1 does
-                    // to its list does not carry into the next pair.
-                    ptsLocal.Clear();
-                    for (p = 0; p < pts.Count; p++)
-                        ptsLocal.Add(pts[p]);
+                    // A fresh copy of pairs is passed for each tried pair, so anything
+                    // IsClosedRouteAt does to its list does not carry into the next one.
+                    pairsCopy.Clear();
+                    for (p = 0; p < pairs.Count; p++)
+                        pairsCopy.Add(pairs[p]);
 
-                    if (this.IsClosedRoute1(x1, y1, ptsLocal))
+                    if (this.IsClosedRouteAt(x1, y1, pairsCopy))
                     {
                         routes.Add(new int[] { x1, y1, x2, y2 });
                     }
@@ -72,16 +72,16 @@ namespace OnlyOne
 
             routes.Clear();
 
-            for (m = 0; m < list1.Count; m++)
+            for (m = 0; m < positions.Count; m++)
             {
-                x1 = (mode == 0 ? list1[m] : value);
-                y1 = (mode == 0 ? value : list1[m]);
+                x1 = (mode == 0 ? positions[m] : line);
+                y1 = (mode == 0 ? line : positions[m]);
 
                 this.isHide[x1, y1] = true;
 
-                // Here pts itself is passed, not a copy, so any change IsClosedRoute1 makes to it
-                // carries into the next cell.
-                isClosed = this.IsClosedRoute1(x1, y1, pts);
+                // Here pairs itself is passed, not a copy, so any change IsClosedRouteAt makes to
+                // it carries into the next cell.
+                isClosed = this.IsClosedRouteAt(x1, y1, pairs);
                 if (isClosed)
                 {
                     routes.Add(new int[] { x1, y1 });
@@ -627,8 +627,8 @@ namespace OnlyOne
 
             Bitmap cas = new Bitmap(canvas.Width, canvas.Height);
             gr = Graphics.FromImage(cas);
-            // DrawCanvas1 disposes the Graphics passed in, so gr is not usable after this call.
-            this.DrawCanvas1(gr, PointF.Empty);
+            // DrawCanvas disposes the Graphics passed in, so gr is not usable after this call.
+            this.DrawCanvas(gr, PointF.Empty);
             this.canvas.Image = cas;
             this.ResetNumberTable();
 
@@ -668,7 +668,7 @@ namespace OnlyOne
         /// An empty point draws only grid lines for the live canvas, offset one pixel to fit its
         /// border; any other point draws lines, shading and text from that origin.
         /// </summary>
-        public void DrawCanvas1(Graphics gr, PointF po)
+        public void DrawCanvas(Graphics gr, PointF po)
         {
             try
             {

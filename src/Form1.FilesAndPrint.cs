@@ -160,13 +160,13 @@ namespace OnlyOne
             doc.DefaultPageSettings = GetPageSettings();
             doc.PrintPage += delegate (object sender, PrintPageEventArgs e)
             {
-                // DrawCanvas1 disposes the Graphics it is given, and the page's own must outlive
+                // DrawCanvas disposes the Graphics it is given, and the page's own must outlive
                 // the page (under Mono, a disposed one crashes the print), so the board is drawn
                 // on a bitmap at four times the screen's size and that is printed.
                 Bitmap page = new Bitmap(4 * (canvas.Width + 2), 4 * (canvas.Height + 2));
                 Graphics pageGraphics = Graphics.FromImage(page);
                 pageGraphics.ScaleTransform(4, 4);
-                DrawCanvas1(pageGraphics, new PointF(1, 1));
+                DrawCanvas(pageGraphics, new PointF(1, 1));
                 e.Graphics.DrawImage(page, e.MarginBounds.Left - 1, e.MarginBounds.Top - 1, canvas.Width + 2, canvas.Height + 2);
                 page.Dispose();
             };

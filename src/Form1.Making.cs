@@ -12,7 +12,7 @@ namespace OnlyOne {
 		/// <summary>
 		/// 孤立チェック
 		/// </summary>
-		private bool IsClosedRoute1(int col, int row, List<Point[]> pts) {
+		private bool IsClosedRouteAt(int col, int row, List<Point[]> pts) {
 			// Any orthogonal adjacency or enclosed white cell already fails the pattern, so the
 			// costlier route search below is skipped.
 			if (IsClosedRoute()) {
@@ -104,7 +104,7 @@ namespace OnlyOne {
 			turnOver = 0;
 			// The search starts with (-1,-1) as the previous cell, which matches no board cell, so
 			// no direction is barred on the first step.
-			IsSeparated1(ref isSeparated, orgPoint, new Point(-1, -1));
+			IsClosedChain(ref isSeparated, orgPoint, new Point(-1, -1));
 			if (isSeparated) {
 				// For each pair in turn, the shading moves to its second cell, any pair left with
 				// both cells visible gets its second cell shaded, and the route search runs again.
@@ -128,7 +128,7 @@ namespace OnlyOne {
 						halfClosed = true;
 					}
 					turnOver = 0;
-					IsSeparated1(ref isSeparated, orgPoint, new Point(-1, -1));
+					IsClosedChain(ref isSeparated, orgPoint, new Point(-1, -1));
 					if (!isSeparated) {
 						break;
 					}
@@ -332,7 +332,7 @@ namespace OnlyOne {
 							halfClosed = true;
 						}
 						turnOver = 0;
-						IsSeparated1(ref isClosed, orgPoint, new Point(-1, -1));
+						IsClosedChain(ref isClosed, orgPoint, new Point(-1, -1));
 						if (isClosed) { break; }
 					}
 				}

@@ -320,14 +320,14 @@ namespace OnlyOne
                         this.isHide[x, y] = true;
                         this.isHide[x + 1, y + 1] = true;
                         this.isHide[x + 2, y] = true;
-                        firstClosed = this.IsClosedRoute1(x, y, closedPairs);
+                        firstClosed = this.IsClosedRouteAt(x, y, closedPairs);
                         this.isHide[x, y] = false;
                         this.isHide[x + 1, y + 1] = false;
                         this.isHide[x + 2, y] = false;
                         this.isHide[x, y + 1] = true;
                         this.isHide[x + 1, y] = true;
                         this.isHide[x + 2, y + 1] = true;
-                        secondClosed = this.IsClosedRoute1(x, y, closedPairs);
+                        secondClosed = this.IsClosedRouteAt(x, y, closedPairs);
                         this.isHide[x, y + 1] = false;
                         this.isHide[x + 1, y] = false;
                         this.isHide[x + 2, y + 1] = false;
@@ -427,14 +427,14 @@ namespace OnlyOne
                         this.isHide[x, y] = true;
                         this.isHide[x + 1, y + 1] = true;
                         this.isHide[x, y + 2] = true;
-                        firstClosed = this.IsClosedRoute1(x, y, closedPairs);
+                        firstClosed = this.IsClosedRouteAt(x, y, closedPairs);
                         this.isHide[x, y] = false;
                         this.isHide[x + 1, y + 1] = false;
                         this.isHide[x, y + 2] = false;
                         this.isHide[x + 1, y] = true;
                         this.isHide[x, y + 1] = true;
                         this.isHide[x + 1, y + 2] = true;
-                        secondClosed = this.IsClosedRoute1(x, y, closedPairs);
+                        secondClosed = this.IsClosedRouteAt(x, y, closedPairs);
                         this.isHide[x + 1, y] = false;
                         this.isHide[x, y + 1] = false;
                         this.isHide[x + 1, y + 2] = false;
@@ -522,12 +522,12 @@ namespace OnlyOne
                                 this.isHide[x + 1, y + 1] = true;
                                 // The second trial passes (x+1, y) instead of (x, y), because the
                                 // tile at (x, y) stays visible in that trial.
-                                firstClosed = this.IsClosedRoute1(x, y, closedPairs);
+                                firstClosed = this.IsClosedRouteAt(x, y, closedPairs);
                                 this.isHide[x, y] = false;
                                 this.isHide[x + 1, y + 1] = false;
                                 this.isHide[x + 1, y] = true;
                                 this.isHide[x, y + 1] = true;
-                                secondClosed = this.IsClosedRoute1(x + 1, y, closedPairs);
+                                secondClosed = this.IsClosedRouteAt(x + 1, y, closedPairs);
                                 this.isHide[x + 1, y] = false;
                                 this.isHide[x, y + 1] = false;
                                 // One diagonal closes the route and the other keeps it open. The
@@ -608,7 +608,7 @@ namespace OnlyOne
                                                         }
                                                         else
                                                         {
-                                                            firstClosed = this.IsClosedRoute1(x, y, closedPairs);
+                                                            firstClosed = this.IsClosedRouteAt(x, y, closedPairs);
                                                         }
                                                         this.isHide[x, y] = false;
                                                         this.isHide[x + 1, y + 1] = false;
@@ -620,7 +620,7 @@ namespace OnlyOne
                                                         }
                                                         else
                                                         {
-                                                            secondClosed = this.IsClosedRoute1(x + 1, y, closedPairs);
+                                                            secondClosed = this.IsClosedRouteAt(x + 1, y, closedPairs);
                                                         }
                                                         this.isHide[x + 1, y] = false;
                                                         this.isHide[x, y + 1] = false;
@@ -636,7 +636,7 @@ namespace OnlyOne
                                                         }
                                                         else
                                                         {
-                                                            thirdClosed = this.IsClosedRoute1(x, y, closedPairs);
+                                                            thirdClosed = this.IsClosedRouteAt(x, y, closedPairs);
                                                         }
                                                         this.isHide[x, y] = false;
                                                         this.isHide[x + 1, y + 1] = false;
@@ -648,7 +648,7 @@ namespace OnlyOne
                                                         }
                                                         else
                                                         {
-                                                            fourthClosed = this.IsClosedRoute1(x + 1, y, closedPairs);
+                                                            fourthClosed = this.IsClosedRouteAt(x + 1, y, closedPairs);
                                                         }
                                                         this.isHide[x + 1, y] = false;
                                                         this.isHide[x, y + 1] = false;
@@ -739,7 +739,7 @@ namespace OnlyOne
                                     {
                                         this.isHide[x + 1, y + 1] = true;
                                     }
-                                    firstClosed = this.IsClosedRoute1(x, y, closedPairs);
+                                    firstClosed = this.IsClosedRouteAt(x, y, closedPairs);
                                     this.isHide[x, y] = false;
                                     // This resets (x+1, y+1) to visible even when the first trial
                                     // did not hide it. The tile was checked visible above, so the
@@ -754,11 +754,11 @@ namespace OnlyOne
                                         this.isHide[x + 1, y] = true;
                                         // The route test is passed the tile that stays visible in
                                         // this trial.
-                                        secondClosed = this.IsClosedRoute1(x + 1, y, closedPairs);
+                                        secondClosed = this.IsClosedRouteAt(x + 1, y, closedPairs);
                                     }
                                     else
                                     {
-                                        secondClosed = this.IsClosedRoute1(x, y + 1, closedPairs);
+                                        secondClosed = this.IsClosedRouteAt(x, y + 1, closedPairs);
                                     }
                                     this.isHide[x + 1, y] = false;
                                     this.isHide[x, y + 1] = false;
@@ -820,11 +820,11 @@ namespace OnlyOne
                             // trial removes (x, y+1) alone.
                             this.isHide[x, y] = true;
                             this.isHide[x - 1, y + 1] = true;
-                            firstClosed = this.IsClosedRoute1(x, y, closedPairs);
+                            firstClosed = this.IsClosedRouteAt(x, y, closedPairs);
                             this.isHide[x, y] = false;
                             this.isHide[x - 1, y + 1] = false;
                             this.isHide[x, y + 1] = true;
-                            secondClosed = this.IsClosedRoute1(x, y + 1, closedPairs);
+                            secondClosed = this.IsClosedRouteAt(x, y + 1, closedPairs);
                             this.isHide[x, y + 1] = false;
                             if (firstClosed && !secondClosed)
                             {
@@ -874,12 +874,12 @@ namespace OnlyOne
                     {
                         this.isHide[x, y] = true;
                         this.isHide[x + 2, y + 2] = true;
-                        cornerFirstClosed = this.IsClosedRoute1(x, y, closedPairs);
+                        cornerFirstClosed = this.IsClosedRouteAt(x, y, closedPairs);
                         this.isHide[x, y] = false;
                         this.isHide[x + 2, y + 2] = false;
                         this.isHide[x + 2, y] = true;
                         this.isHide[x, y + 2] = true;
-                        cornerSecondClosed = this.IsClosedRoute1(x + 2, y, closedPairs);
+                        cornerSecondClosed = this.IsClosedRouteAt(x + 2, y, closedPairs);
                         this.isHide[x + 2, y] = false;
                         this.isHide[x, y + 2] = false;
                         // The first diagonal closes the route and the second does not, so the
@@ -1352,7 +1352,7 @@ namespace OnlyOne
                                                 }
                                                 else
                                                 {
-                                                    firstClosed = this.IsClosedRoute1(x, y, closedPairs);
+                                                    firstClosed = this.IsClosedRouteAt(x, y, closedPairs);
                                                 }
                                                 this.isHide[x, y] = false;
                                                 this.isHide[x + 1, y + 1] = false;
@@ -1364,7 +1364,7 @@ namespace OnlyOne
                                                 }
                                                 else
                                                 {
-                                                    secondClosed = this.IsClosedRoute1(x + 1, y, closedPairs);
+                                                    secondClosed = this.IsClosedRouteAt(x + 1, y, closedPairs);
                                                 }
                                                 this.isHide[x + 1, y] = false;
                                                 this.isHide[x, y + 1] = false;
@@ -1380,7 +1380,7 @@ namespace OnlyOne
                                                 }
                                                 else
                                                 {
-                                                    thirdClosed = this.IsClosedRoute1(x, y, closedPairs);
+                                                    thirdClosed = this.IsClosedRouteAt(x, y, closedPairs);
                                                 }
                                                 this.isHide[x, y] = false;
                                                 this.isHide[x + 1, y + 1] = false;
@@ -1392,7 +1392,7 @@ namespace OnlyOne
                                                 }
                                                 else
                                                 {
-                                                    fourthClosed = this.IsClosedRoute1(x + 1, y, closedPairs);
+                                                    fourthClosed = this.IsClosedRouteAt(x + 1, y, closedPairs);
                                                 }
                                                 this.isHide[x + 1, y] = false;
                                                 this.isHide[x, y + 1] = false;
@@ -1551,7 +1551,7 @@ namespace OnlyOne
                                         col = candidates[k];
                                         row = y;
                                         this.isHide[col, row] = true;
-                                        bool closed = this.IsClosedRoute1(col, row, closedPairs);
+                                        bool closed = this.IsClosedRouteAt(col, row, closedPairs);
                                         this.isHide[col, row] = false;
                                         if (!closed && this.FreeCell(col, row))
                                         {
@@ -1632,7 +1632,7 @@ namespace OnlyOne
                                                     if (this.FreeCell(col, row))
                                                     {
                                                         this.isHide[col, row] = true;
-                                                        if (!this.IsClosedRoute1(col, row, closedPairs))
+                                                        if (!this.IsClosedRouteAt(col, row, closedPairs))
                                                         {
                                                             hint.Add(new int[] { col, row });
                                                             found = true;
@@ -1745,7 +1745,7 @@ namespace OnlyOne
                                         col = x;
                                         row = candidates[k];
                                         this.isHide[col, row] = true;
-                                        bool closed = this.IsClosedRoute1(col, row, closedPairs);
+                                        bool closed = this.IsClosedRouteAt(col, row, closedPairs);
                                         this.isHide[col, row] = false;
                                         if (!closed && this.FreeCell(col, row))
                                         {
@@ -1810,7 +1810,7 @@ namespace OnlyOne
                                                     if (this.FreeCell(col, row))
                                                     {
                                                         this.isHide[col, row] = true;
-                                                        if (!this.IsClosedRoute1(col, row, closedPairs))
+                                                        if (!this.IsClosedRouteAt(col, row, closedPairs))
                                                         {
                                                             hint.Add(new int[] { col, row });
                                                             found = true;
@@ -1846,7 +1846,7 @@ namespace OnlyOne
             {
                 return hint;
             }
-            // This is the last row rule: GateDependentRoutePath picks which candidates to keep,
+            // This is the last row rule: FindRouteClosingCells picks which candidates to keep,
             // and every other one is offered.
             for (int y = 0; y < this.gridDimensionY; y++)
             {
@@ -1908,7 +1908,7 @@ namespace OnlyOne
                                     // entry is read as (column, row) of one tile to keep. A
                                     // 4-value entry gives two columns to keep, at [0] and [2], and
                                     // both are read against the row in [1].
-                                    hint = this.GateDependentRoutePath(0, y, candidates, closedPairs);
+                                    hint = this.FindRouteClosingCells(0, y, candidates, closedPairs);
                                     if (hint.Count == 1)
                                     {
                                         if (hint[0].Length == 2)
@@ -2023,7 +2023,7 @@ namespace OnlyOne
                                 }
                                 if (candidates.Count >= 2)
                                 {
-                                    hint = this.GateDependentRoutePath(1, x, candidates, closedPairs);
+                                    hint = this.FindRouteClosingCells(1, x, candidates, closedPairs);
                                     if (hint.Count == 1)
                                     {
                                         if (hint[0].Length == 2)

@@ -704,7 +704,7 @@ namespace OnlyOne
                             else
                                 halfClosed = false;
                             turnOver = 0;
-                            IsSeparated1(ref rtnVal, orgPoint, new Point(-1, -1));
+                            IsClosedChain(ref rtnVal, orgPoint, new Point(-1, -1));
 
                             if (!rtnVal)
                             {
@@ -865,7 +865,7 @@ namespace OnlyOne
         }
 
         /// <summary>Detects that there are no cells separated in the diagonal direction from during checking route</summary>
-        private void IsSeparated1(ref bool isclosed, Point pt, Point pt0)
+        private void IsClosedChain(ref bool isclosed, Point pt, Point pt0)
         {
             if (isclosed)
                 return;
@@ -996,7 +996,7 @@ namespace OnlyOne
                     lst.Clear();
                     return;
                 }
-                IsSeparated1(ref isclosed, lst[i], pt);
+                IsClosedChain(ref isclosed, lst[i], pt);
             }
         }
     }
