@@ -31,8 +31,8 @@ namespace OnlyOne
         {
             dlg.Filter = "パズルファイル (*.txt)|*.txt|すべてのファイル (*.*)|*.*";
             dlg.FileName = lastFile;
-            Directory.CreateDirectory(currentDirectry);
-            dlg.InitialDirectory = currentDirectry;
+            Directory.CreateDirectory(currentDirectory);
+            dlg.InitialDirectory = currentDirectory;
             return dlg.ShowDialog();
         }
 

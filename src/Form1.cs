@@ -23,7 +23,7 @@ namespace OnlyOne
         bool textChanged, halfClosed, landScape;
         public static bool saveData, saveParameter;
         bool[,] isHide, orgHide;
-        string messageBoxResult, prevData, lastFile, currentDirectry;
+        string messageBoxResult, prevData, lastFile, currentDirectory;
         string[,] currentData;
         public static Color lineColor0, highlightColor0, backColor0;
         public static Color lineColor, highlightColor, backColor;
@@ -84,7 +84,7 @@ namespace OnlyOne
             // The first command-line argument is the program path, so the data folder sits beside
             // the executable.
             string[] arguments = Environment.GetCommandLineArgs();
-            currentDirectry = Path.GetDirectoryName(arguments[0]) + "\\data";
+            currentDirectory = Path.GetDirectoryName(arguments[0]) + "\\data";
             paperKind = PaperKind.A4;
             paperSize = new PaperSize("A4", 827, 1169);
             prevData = string.Empty;
@@ -334,13 +334,13 @@ namespace OnlyOne
                 // The allowed range runs from 1 to the larger grid side, so a 7 by 5 grid accepts
                 // 1 to 7.
                 int dimension = (gridDimensionX > gridDimensionY) ? gridDimensionX : gridDimensionY;
-                bool checkCheet = true;
+                bool inRange = true;
                 string errorData = string.Empty;
                 if (int.Parse(checkBuffer) <= 0 || int.Parse(checkBuffer) > dimension) {
                     errorData = checkBuffer;
-                    checkCheet = false;
+                    inRange = false;
                 }
-                if (!checkCheet) {
+                if (!inRange) {
                     MessageBox.Show(string.Format("入力数字({0})が不適切です。1～{1}の半角数字を入力して下さい。",
                             errorData, dimension), "エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return false;

@@ -46,7 +46,7 @@ namespace OnlyOne.Tests
             guard.Tick -= Guard;
             guard.Tick += Guard;
             guard.Start();
-            Set(form, "currentDirectry", DataFolder);
+            Set(form, "currentDirectory", DataFolder);
             form.Show();
             Pump(100);
             return form;
