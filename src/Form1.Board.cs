@@ -161,7 +161,6 @@ namespace OnlyOne
                 undoCount = (undoCount > 0 ? undoCount - 1 : 0);
 
             this.cvMode = 1;
-            int shiftFocus;
 
             if (placeMode == 1)
             {
@@ -217,13 +216,13 @@ namespace OnlyOne
 
                 // Entries carry a group id in slot 3; every adjacent entry with the same id is
                 // undone as one step, walking backwards.
-                int cv = cvData[undoCount][3];
+                int group = cvData[undoCount][3];
 
                 while (true)
                 {
                     // Stepping past the group's first entry moves back on the index, so undoCount
                     // ends at the group's first entry.
-                    if (cvData[undoCount][3] != cv)
+                    if (cvData[undoCount][3] != group)
                     {
                         undoCount++;
                         break;
@@ -231,26 +230,25 @@ namespace OnlyOne
 
                     int x = cvData[undoCount][0];
                     int y = cvData[undoCount][1];
-                    shiftFocus = x + y * gridDimensionX;
                     currentIndex = shiftIndex = x + y * gridDimensionX;
                     // Slot 2 is the state the step produced: 0 means it unhid the cell, so undo
                     // shades it again; 1 means the reverse.
                     switch(cvData[undoCount][2])
                     {
                         case 0 :
-                            textBox[shiftFocus].BackColor = backColor;
-                            textBox[shiftFocus].ForeColor = lineColor;
+                            textBox[currentIndex].BackColor = backColor;
+                            textBox[currentIndex].ForeColor = lineColor;
                             isHide[x, y] = true;
                             break;
                         case 1 :
-                            textBox[shiftFocus].BackColor = Color.Transparent;
-                            textBox[shiftFocus].ForeColor = Color.Black;
+                            textBox[currentIndex].BackColor = Color.Transparent;
+                            textBox[currentIndex].ForeColor = Color.Black;
                             isHide[x, y] = false;
                             break;
                     }
 
                     // Insert then remove rewrites the entry in place with the same content.
-                    this.cvData.Insert(undoCount, new int[] { x, y, cvData[undoCount][2], cv });
+                    this.cvData.Insert(undoCount, new int[] { x, y, cvData[undoCount][2], group });
                     this.cvData.RemoveAt(undoCount + 1);
 
                     // Index 0 ends the walk so it cannot read below the list.
@@ -264,10 +262,10 @@ namespace OnlyOne
                 redoCount = undoCount - 1;
 
                 // Solving may have been undone, so buttons 3 to 5 follow the current solved state.
-                bool IsSolved = this.IsAllSolved();
+                bool isSolved = this.IsAllSolved();
                 for (int i = 3; i < 6; i++)
                 {
-                    if (IsSolved)
+                    if (isSolved)
                         button[i].Enabled = false;
                     else
                         button[i].Enabled = true;
@@ -302,7 +300,6 @@ namespace OnlyOne
             // after cvCount.
             redoCount = (placeMode == 3 ? (redoCount < cvData.Count - 1 ? redoCount + 1 : cvData.Count - 1) : cvCount + 1);
             this.cvMode = 1;
-            int shiftFocus;
 
             if (placeMode == 1)
             {
@@ -343,12 +340,12 @@ namespace OnlyOne
             else if (placeMode == 3)
             {
                 // Same group walk as undo but forwards, applying slot 2 as recorded.
-                int cv = cvData[redoCount][3];
+                int group = cvData[redoCount][3];
                 while (true)
                 {
                     // Stepping past the last entry moves forward on the index, so redoCount ends
                     // on the group's last entry.
-                    if (cvData[redoCount][3] != cv)
+                    if (cvData[redoCount][3] != group)
                     {
                         redoCount--;
                         break;
@@ -356,23 +353,22 @@ namespace OnlyOne
 
                     int x = cvData[redoCount][0];
                     int y = cvData[redoCount][1];
-                    shiftFocus = x + y * gridDimensionX;
                     currentIndex = shiftIndex = x + y * gridDimensionX;
                     switch(cvData[redoCount][2])
                     {
                         case 0 :
-                            textBox[shiftFocus].BackColor = Color.Transparent;
-                            textBox[shiftFocus].ForeColor = Color.Black;
+                            textBox[currentIndex].BackColor = Color.Transparent;
+                            textBox[currentIndex].ForeColor = Color.Black;
                             isHide[x, y] = false;
                             break;
                         case 1 :
-                            textBox[shiftFocus].BackColor = backColor;
-                            textBox[shiftFocus].ForeColor = lineColor;
+                            textBox[currentIndex].BackColor = backColor;
+                            textBox[currentIndex].ForeColor = lineColor;
                             isHide[x, y] = true;
                             break;
                     }
 
-                    this.cvData.Insert(redoCount, new int[] { x, y, cvData[redoCount][2], cv });
+                    this.cvData.Insert(redoCount, new int[] { x, y, cvData[redoCount][2], group });
                     this.cvData.RemoveAt(redoCount + 1);
 
                     // The last list index ends the walk so it cannot read past the end.
@@ -386,10 +382,10 @@ namespace OnlyOne
                 // back.
                 undoCount = redoCount + 1;
 
-                bool IsSolved = this.IsAllSolved();
+                bool isSolved = this.IsAllSolved();
                 for (int i = 3; i < 6; i++)
                 {
-                    if (IsSolved)
+                    if (isSolved)
                         button[i].Enabled = false;
                     else
                         button[i].Enabled = true;
@@ -510,10 +506,10 @@ namespace OnlyOne
             double width = (385 * gridDimensionX) / 10;
             double height = (570 * gridDimensionY) / 10;
 
-            int width1 = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width;
-            formWidth = (width < width1 ? width : width1);
+            int screenWidth = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width;
+            formWidth = (width < screenWidth ? width : screenWidth);
             // Height is cut by the same factor as width, keeping the ratio.
-            formHeight = (height < width1 * height / width ? height : width1 * height / width);
+            formHeight = (height < screenWidth * height / width ? height : screenWidth * height / width);
 
             // cvMode is -1 during the rebuild and then restored.
             int cvModeNow = cvMode;
@@ -539,7 +535,7 @@ namespace OnlyOne
             else
                 f = 1;
 
-            double ppp = button[10].Height;
+            double buttonHeight = button[10].Height;
             double hpos = toolStrip1.Bottom + 10;
             width = button[11].Width;
             double wpos = 0.3 * width; 
@@ -550,21 +546,20 @@ namespace OnlyOne
             for (int i = 8; i < 11; i++)
                 button[i].Location = new Point(button[i - 1].Right + (int)wpos, (int)hpos);
 
-            hpos += 1.3 * ppp;
+            hpos += 1.3 * buttonHeight;
 
             width = button[11].Width + 10 * button[12].Width + 10 * wpos;
             button[11].Location = new Point((int)((formWidth - width) / 2), (int)hpos);
             for (int i = 12; i < 22; i++)
                 button[i].Location = new Point(button[i - 1].Right + (int)wpos, (int)hpos);
 
-            hpos += 1.3 * ppp;
-            double hpos1 = hpos;
+            hpos += 1.3 * buttonHeight;
 
             this.canvas = new PictureBox();
             
             // Two spare pixels hold the one pixel offset and the outline drawn around the grid.
             this.canvas.ClientSize = new System.Drawing.Size((int)(gridDimensionX * cellSize) + 2, (int)(gridDimensionY * cellSize) + 2);
-            this.canvas.Location = new Point((int)((formWidth - this.canvas.Width) * 0.5), (int)hpos1);
+            this.canvas.Location = new Point((int)((formWidth - this.canvas.Width) * 0.5), (int)hpos);
 
             Font font = new Font("MS UI Gothic", (float)f, System.Drawing.FontStyle.Bold, GraphicsUnit.Point, 128);
             for (int i = 0; i < textBox.Length; i++)
@@ -607,7 +602,7 @@ namespace OnlyOne
                 button[i].Location = new System.Drawing.Point(button[i - 1].Right + (int)wpos, (int)hpos);
 
             width = button[4].Width + button[5].Width + button[6].Width + 2 * wpos;
-            hpos += (int)(1.3f * ppp);
+            hpos += (int)(1.3f * buttonHeight);
             button[4].Location = new System.Drawing.Point((int)((formWidth - width) / 2), (int)hpos);
             for (int i = 5; i < 7; i++)
                 button[i].Location = new System.Drawing.Point(button[i - 1].Right + (int)wpos, (int)hpos);
@@ -625,11 +620,11 @@ namespace OnlyOne
 
             this.Cursor = System.Windows.Forms.Cursors.Arrow;
 
-            Bitmap cas = new Bitmap(canvas.Width, canvas.Height);
-            gr = Graphics.FromImage(cas);
+            Bitmap image = new Bitmap(canvas.Width, canvas.Height);
+            gr = Graphics.FromImage(image);
             // DrawCanvas disposes the Graphics passed in, so gr is not usable after this call.
             this.DrawCanvas(gr, PointF.Empty);
-            this.canvas.Image = cas;
+            this.canvas.Image = image;
             this.ResetNumberTable();
 
             this.Text = string.Format("俺だけパズル ({0}x{1})", gridDimensionX, gridDimensionY);
@@ -748,7 +743,7 @@ namespace OnlyOne
             if (!exit)
             {
                 // Mode 3 keeps six buttons enabled; other modes keep three.
-                int a1 = (placeMode == 3 ? 6 : 3);
+                int firstDisabled = (placeMode == 3 ? 6 : 3);
                 SetStatusLabel(3, "");
                 if (placeMode == 0 || placeMode == 2)
                 {
@@ -772,7 +767,7 @@ namespace OnlyOne
                     placeMode = -1;
                 }
 
-                ButtonStatus(a1);
+                ButtonStatus(firstDisabled);
 
                 saveData = true;
                 保存ToolStripMenuItem.Enabled = false;
@@ -799,12 +794,12 @@ namespace OnlyOne
             timeCount++;
             if (timeCount % 4 == 0)
             {
-                int[] tmp = { timeCount / 4 % 60, timeCount / 4 / 60 % 60, timeCount / 4 / 60 / 60 };
-                string[] str = new string[4];
+                int[] clock = { timeCount / 4 % 60, timeCount / 4 / 60 % 60, timeCount / 4 / 60 / 60 };
+                string[] clockText = new string[4];
                 for (int i = 0; i < 3; i++)
-                    str[i] = (tmp[i] < 10 ? "0" + tmp[i] : tmp[i].ToString());
-                str[3] = string.Format("{0}:{1}:{2}", str[2], str[1], str[0]);
-                this.Invoke(setStatusLabelDelegate, 2, str[3]);
+                    clockText[i] = (clock[i] < 10 ? "0" + clock[i] : clock[i].ToString());
+                clockText[3] = string.Format("{0}:{1}:{2}", clockText[2], clockText[1], clockText[0]);
+                this.Invoke(setStatusLabelDelegate, 2, clockText[3]);
             }
 
             if (placeMode == 0 || placeMode == 2)
@@ -846,7 +841,7 @@ namespace OnlyOne
         {
             try
             {
-                bool a1 = false;
+                bool found = false;
                 for (int i = 0; i < gridDimensionY; i++)
                 {
                     for (int j = 0; j < gridDimensionX; j++)
@@ -856,11 +851,11 @@ namespace OnlyOne
                         if (currentData[j, i].Equals(string.Empty))
                         {
                             currentIndex = j + i * gridDimensionX;
-                            a1 = true;
+                            found = true;
                             break;
                         }
                     }
-                    if (a1)
+                    if (found)
                         break;
                 }
 
@@ -908,13 +903,14 @@ namespace OnlyOne
             }
         }
 
-        public void ButtonStatus(int b1)
+        public void ButtonStatus(int firstDisabled)
         {
             buttonEnabled.Clear();
             for (int i = 0; i < this.button.Length; i++)
             {
-                // Buttons below b1 plus button 10 are enabled: b1 of 3 enables 0, 1, 2 and 10.
-                if (i < b1 || i == 10)
+                // Buttons below firstDisabled plus button 10 are enabled: firstDisabled of 3
+                // enables 0, 1, 2 and 10.
+                if (i < firstDisabled || i == 10)
                     buttonEnabled.Add(i);
             }
             this.EnableButtons();

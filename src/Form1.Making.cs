@@ -12,7 +12,7 @@ namespace OnlyOne {
 		/// <summary>
 		/// 孤立チェック
 		/// </summary>
-		private bool IsClosedRouteAt(int col, int row, List<Point[]> pts) {
+		private bool IsClosedRouteAt(int col, int row, List<Point[]> pairs) {
 			// Any orthogonal adjacency or enclosed white cell already fails the pattern, so the
 			// costlier route search below is skipped.
 			if (IsClosedRoute()) {
@@ -21,9 +21,9 @@ namespace OnlyOne {
 
 			// Snapshot of the caller's list, restored at the end, so the pairs added below never
 			// leak out to the caller.
-			List<Point[]> t = new List<Point[]>(); 
-			for (int i = 0; i < pts.Count; i++) {
-				t.Add(pts[i]);
+			List<Point[]> savedPairs = new List<Point[]>(); 
+			for (int i = 0; i < pairs.Count; i++) {
+				savedPairs.Add(pairs[i]);
 			}
 
 			// Candidate pair: two equal, visible cells diagonal to (col,row) on the right, with
@@ -37,7 +37,7 @@ namespace OnlyOne {
 					// A pair is skipped when shading either cell would wall in one of its
 					// neighbours on three sides.
 					if (!LocalIsolate(col + 1, row - 1) && !LocalIsolate(col + 1, row + 1)) {
-						pts.Add(new Point[] { new Point(col + 1, row - 1), new Point(col + 1, row + 1) });
+						pairs.Add(new Point[] { new Point(col + 1, row - 1), new Point(col + 1, row + 1) });
 					}
 				}
 			}
@@ -48,7 +48,7 @@ namespace OnlyOne {
 				if ((col == 1)||
 					(col > 1 && isHide[col - 2, row])) {
 					if (!LocalIsolate(col - 1, row - 1) && !LocalIsolate(col - 1, row + 1)) {
-						pts.Add(new Point[] { new Point(col - 1, row - 1), new Point(col - 1, row + 1) });
+						pairs.Add(new Point[] { new Point(col - 1, row - 1), new Point(col - 1, row + 1) });
 					}
 				}
 			}
@@ -59,7 +59,7 @@ namespace OnlyOne {
 				if ((row == 1)||
 					(row > 1 && isHide[col, row - 2])) {
 					if (!LocalIsolate(col - 1, row - 1) && !LocalIsolate(col + 1, row - 1)) {
-						pts.Add(new Point[] { new Point(col - 1, row - 1), new Point(col + 1, row - 1) });
+						pairs.Add(new Point[] { new Point(col - 1, row - 1), new Point(col + 1, row - 1) });
 					}
 				}
 			}
@@ -70,7 +70,7 @@ namespace OnlyOne {
 				if ((row == gridDimensionY - 2)||
 					(row < gridDimensionY - 2 && isHide[col, row + 2])) {
 					if (!LocalIsolate(col - 1, row + 1) && !LocalIsolate(col + 1, row + 1)) {
-						pts.Add(new Point[] { new Point(col - 1, row + 1), new Point(col + 1, row + 1) });
+						pairs.Add(new Point[] { new Point(col - 1, row + 1), new Point(col + 1, row + 1) });
 					}
 				}
 			}
@@ -79,14 +79,14 @@ namespace OnlyOne {
 			List<Point[]> separatedPoint = new List<Point[]>();
 			// Pairs that contain orgPoint are left out. For the rest, the first cell is shaded
 			// unless the second is already shaded, in which case the first is cleared.
-			for (int i = 0; i < pts.Count; i++) {
-				if (!pts[i][0].Equals(orgPoint) && !pts[i][1].Equals(orgPoint)) {
-					if (!isHide[pts[i][1].X, pts[i][1].Y]) {
-						isHide[pts[i][0].X, pts[i][0].Y] = true;
+			for (int i = 0; i < pairs.Count; i++) {
+				if (!pairs[i][0].Equals(orgPoint) && !pairs[i][1].Equals(orgPoint)) {
+					if (!isHide[pairs[i][1].X, pairs[i][1].Y]) {
+						isHide[pairs[i][0].X, pairs[i][0].Y] = true;
 					} else {
-						isHide[pts[i][0].X, pts[i][0].Y] = false;
+						isHide[pairs[i][0].X, pairs[i][0].Y] = false;
 					}
-					separatedPoint.Add(pts[i]);
+					separatedPoint.Add(pairs[i]);
 				}
 			}
 
@@ -140,11 +140,11 @@ namespace OnlyOne {
 				isHide[separatedPoint[i][0].X, separatedPoint[i][0].Y] = false;
 				isHide[separatedPoint[i][1].X, separatedPoint[i][1].Y] = false;
 			}
-			pts.Clear();
-			for (int i = 0; i < t.Count; i++) {
-				pts.Add(t[i]);
+			pairs.Clear();
+			for (int i = 0; i < savedPairs.Count; i++) {
+				pairs.Add(savedPairs[i]);
 			}
-			t.Clear();
+			savedPairs.Clear();
 
 			// True only if every tried arrangement still separated the board from (col,row).
 			return isSeparated;

@@ -55,16 +55,16 @@ namespace OnlyOne
                     }
                     else
                     {
-                        string str;
+                        string msg;
                         // Several results mean more than one cell could be hidden, so the answer
                         // is not unique; none means no way forward was found.
                         if (list.Count>1)
                         {
-                            str = "唯一解がありません";
+                            msg = "唯一解がありません";
                         }
                         else
                         {
-                            str = "解答不可";
+                            msg = "解答不可";
                         }
 
                         // Drops undo entries beyond undoCount so the history ends at the last
@@ -73,7 +73,7 @@ namespace OnlyOne
 
                         // This method posts status and follow-up work through Invoke, so the form
                         // updates happen on the UI thread.
-                        Invoke(setStatusLabelDelegate, new object[] { 1, str});
+                        Invoke(setStatusLabelDelegate, new object[] { 1, msg});
 
                         break;
                     }
@@ -102,18 +102,18 @@ namespace OnlyOne
             {
                 for (int i = 0; i < list.Count; i++)
                 {
-                    int num = list[i][0] + list[i][1] * gridDimensionX;
-                    textBox[num].BackColor = Form1.backColor;
-                    textBox[num].ForeColor = Form1.lineColor;
+                    int index = list[i][0] + list[i][1] * gridDimensionX;
+                    textBox[index].BackColor = backColor;
+                    textBox[index].ForeColor = lineColor;
                 }
 
-                // num8 is where the disabled block of buttons begins: 6 while playing, 3 once
-                // solved, which also disables buttons 3 to 5.
-                int num8 = 6;
+                // firstDisabled is where the disabled block of buttons begins: 6 while playing, 3
+                // once solved, which also disables buttons 3 to 5.
+                int firstDisabled = 6;
 
                 if (IsAllSolved())
                 {
-                    num8 = 3;
+                    firstDisabled = 3;
 
                     //初期状態の隠す取り組みだけにする
                     Array.Copy(isHide, orgHide, isHide.Length);
@@ -124,11 +124,11 @@ namespace OnlyOne
                 buttonEnabled.Clear();
                 for (int i = 0; i < button.Length; i++)
                 {
-                    // With an empty history buttons from num8 to 9 and above 10 stay off;
+                    // With an empty history buttons from firstDisabled to 9 and above 10 stay off;
                     // otherwise 8 and 9 also stay off, so 6 and 7 are allowed.
                     if (cvData.Count==0)
                     {
-                        if (i >= num8 && i < 10)
+                        if (i >= firstDisabled && i < 10)
                         {
                             continue;
                         }
@@ -137,7 +137,7 @@ namespace OnlyOne
                             continue;
                         }
                     }
-                    else if (cvData.Count > 0 && (i >= num8 && i < 6 || i > 7 && i < 10 ||i>10))
+                    else if (cvData.Count > 0 && (i >= firstDisabled && i < 6 || i > 7 && i < 10 ||i>10))
                     {
                         continue;
                     }
@@ -168,11 +168,11 @@ namespace OnlyOne
                 Array.Copy(isHide, orgHide, isHide.Length);
             }
 
-            for (int j = 0; j < gridDimensionY; j++)
+            for (int y = 0; y < gridDimensionY; y++)
             {
-                for (int num = 0; num < gridDimensionX; num++)
+                for (int x = 0; x < gridDimensionX; x++)
                 {
-                    isHide[num, j] = false;
+                    isHide[x, y] = false;
                 }
             }
 
@@ -231,9 +231,9 @@ namespace OnlyOne
         {
             // Set once a row yields the single workable candidate; it stops both the column loop
             // and the row loop so only that first move is returned.
-            bool flag = false;
+            bool moveFound = false;
             List<int[]> list = new List<int[]>();
-            List<int> list2 = new List<int>();
+            List<int> sameCells = new List<int>();
 
             for (int i = 0; i < gridDimensionY; i++)
             {
@@ -241,7 +241,7 @@ namespace OnlyOne
                 // to its right to compare with.
                 for (int j = 0; j < gridDimensionX - 1; j++)
                 {
-                    list2.Clear();
+                    sameCells.Clear();
 
                     if (!isHide[j, i])
                     {
@@ -253,7 +253,7 @@ namespace OnlyOne
                                 {
                                     if (j >= gridDimensionX - 1 || !isHide[j + 1, i])
                                     {
-                                        list2.Add(j);
+                                        sameCells.Add(j);
 
                                         for (int k = j + 1; k < gridDimensionX; k++)
                                         {
@@ -269,7 +269,7 @@ namespace OnlyOne
                                                             {
                                                                 if (currentData[k, i].Equals(currentData[j, i]))
                                                                 {
-                                                                    list2.Add(k);
+                                                                    sameCells.Add(k);
                                                                 }
                                                             }
                                                         }
@@ -281,23 +281,23 @@ namespace OnlyOne
                                         // A value with no visible duplicate to its right is
                                         // skipped; only cells that still clash with a duplicate
                                         // are tried.
-                                        if (list2.Count != 1)
+                                        if (sameCells.Count != 1)
                                         {
-                                            int num = 0;
-                                            for (int l = 0; l < list2.Count; l++)
+                                            int workableCount = 0;
+                                            for (int l = 0; l < sameCells.Count; l++)
                                             {
                                                 // Outside play mode only cells already hidden are
                                                 // tried.
-                                                if (placeMode==3||isHide[list2[l], i])
+                                                if (placeMode==3||isHide[sameCells[l], i])
                                                 {
-                                                    bool flag2 = false;
+                                                    bool workable = false;
 
                                                     // Each trial keeps its own copy of the state before
                                                     // it, so a recursive call cannot replace it; the
                                                     // board is restored from it when the trial ends.
                                                     bool[,] trialHide = (bool[,])isHide.Clone();
 
-                                                    isHide[list2[l], i] = true;
+                                                    isHide[sameCells[l], i] = true;
                                                     
                                                     // Applies every forced step that follows from the
                                                     // trial hide, so the checks below judge the board as
@@ -308,8 +308,8 @@ namespace OnlyOne
 
                                                     if (IsAllSolved()&& !IsClosedRoute())
                                                     {
-                                                        list.Add(new int[] { list2[l], i });
-                                                        flag2 = true;
+                                                        list.Add(new int[] { sameCells[l], i });
+                                                        workable = true;
                                                     }
                                                     else
                                                     {
@@ -321,13 +321,13 @@ namespace OnlyOne
 
                                                         if (list.Count > 0)
                                                         {
-                                                            flag2 = true;
+                                                            workable = true;
                                                         }
                                                     }
 
-                                                    if (flag2)
+                                                    if (workable)
                                                     {
-                                                        num++;
+                                                        workableCount++;
                                                     }
 
                                                     // Restores the board saved before the trial, so each
@@ -339,9 +339,9 @@ namespace OnlyOne
                                             // makes the move certain; zero or several leave the
                                             // result list as the last trial set it, and the caller
                                             // reads its count.
-                                            if (num == 1)
+                                            if (workableCount == 1)
                                             {
-                                                flag = true;
+                                                moveFound = true;
                                                 break;
                                             }
                                         }
@@ -351,7 +351,7 @@ namespace OnlyOne
                         }
                     }
                 }
-                if (flag)
+                if (moveFound)
                 {
                     break;
                 }
