@@ -12,19 +12,18 @@ namespace OnlyOne
         private bool AutoMakePuzzle()
         {
             int maxDimension = (gridDimensionX > gridDimensionY) ? gridDimensionX : gridDimensionY;
-            int counter = 0, r_hide = 0, x, y, cnt1, cnt2;
-            bool dim_flg1, dim_flg2, solved;
-            var lst_number = new List<string>();
+            int counter = 0, number = 0, x, y, hiddenCount, shadedCount;
+            bool rowFree, columnFree, canCopy, failed;
+            var lineNumbers = new List<string>();
             // ensure safety of preserving bool array
-            var solHide = new bool[gridDimensionX, gridDimensionY];
-            // solHide keeps the caller's hidden-cell layout; every pass edits isHide and restores
+            var savedHide = new bool[gridDimensionX, gridDimensionY];
+            // savedHide keeps the caller's hidden-cell layout; every pass edits isHide and restores
             // it from this copy before looping or returning, so a retry always starts from the
             // same layout.
-            Array.Copy(isHide, solHide, isHide.Length);
+            Array.Copy(isHide, savedHide, isHide.Length);
 
             // One pass per iteration: fill numbers, then test the puzzle. The loop only exits with
-            // true when a pass leaves solved false; solved doubles as a "this pass failed, retry"
-            // flag.
+            // true when a pass leaves failed false; a failed pass is retried.
             while (true)
             {
                 // the initial number pattern is determined by the number of hidden cells placement
@@ -34,7 +33,7 @@ namespace OnlyOne
                 }
 
                 counter++;
-                solved = false;
+                failed = false;
 
                 // clear the cell state
                 for (y = 0; y < gridDimensionY; y++)
@@ -51,30 +50,30 @@ namespace OnlyOne
                         // value is never overwritten.
                         if (!isHide[x0, y0] && currentData[x0, y0].Equals(string.Empty))
                         {
-                            lst_number.Clear();
+                            lineNumbers.Clear();
                             // upstream of vertical axis
                             for (y = 0; y < y0; y++)
                             {
-                                if (!currentData[x0, y].Equals(string.Empty) && lst_number.IndexOf(currentData[x0, y]) == -1)
+                                if (!currentData[x0, y].Equals(string.Empty) && lineNumbers.IndexOf(currentData[x0, y]) == -1)
                                 {
-                                    lst_number.Add(currentData[x0, y]);
+                                    lineNumbers.Add(currentData[x0, y]);
                                 }
                             }
                             // upstream of horizontal axis
                             for (x = 0; x < x0; x++)
                             {
-                                if (!currentData[x, y0].Equals(string.Empty) && lst_number.IndexOf(currentData[x, y0]) == -1)
+                                if (!currentData[x, y0].Equals(string.Empty) && lineNumbers.IndexOf(currentData[x, y0]) == -1)
                                 {
-                                    lst_number.Add(currentData[x, y0]);
+                                    lineNumbers.Add(currentData[x, y0]);
                                 }
                             }
                             // When the earlier row and column cells already hold maxDimension
                             // distinct numbers, no value 1..maxDimension is free, so the pass is
                             // abandoned. Example: on a 4x4 grid with 1,2 above and 3,4 to the
                             // left, nothing fits.
-                            if (lst_number.Count == maxDimension)
+                            if (lineNumbers.Count == maxDimension)
                             {
-                                solved = true;
+                                failed = true;
                                 break;
                             }
                             // set an initial number that does not duplicate preceding itens of row and column 
@@ -85,37 +84,37 @@ namespace OnlyOne
                                 // value exists.
                                 if (quitProcess)
                                     break;
-                                dim_flg1 = dim_flg2 = true;
+                                rowFree = columnFree = true;
                                 // Draws from 1..maxDimension; on a 5x3 grid that is 1..5 even for
                                 // columns of height 3.
-                                r_hide = rand.Next(maxDimension) + 1;
+                                number = rand.Next(maxDimension) + 1;
                                 try
                                 {
                                     for (x = 0; x < x0; x++)
                                     {
-                                        if (!currentData[x, y0].Equals(string.Empty) && r_hide == int.Parse(currentData[x, y0]))
+                                        if (!currentData[x, y0].Equals(string.Empty) && number == int.Parse(currentData[x, y0]))
                                         {
-                                            dim_flg1 = false;
+                                            rowFree = false;
                                             break;
                                         }
                                     }
                                     // in horizontal axis
                                     for (y = 0; y < y0; y++)
                                     {
-                                        if (!currentData[x0, y].Equals(string.Empty) && r_hide == int.Parse(currentData[x0, y]))
+                                        if (!currentData[x0, y].Equals(string.Empty) && number == int.Parse(currentData[x0, y]))
                                         {
-                                            dim_flg2 = false;
+                                            columnFree = false;
                                             break;
                                         }
                                     }
                                     // The value is kept only when it is unused among the earlier
                                     // cells of both its row and its column.
-                                    if (dim_flg1)
+                                    if (rowFree)
                                     {
-                                        if (dim_flg2)
+                                        if (columnFree)
                                         {
                                             // provisionally pattern
-                                            currentData[x0, y0] = r_hide.ToString();
+                                            currentData[x0, y0] = number.ToString();
                                             // diagonal space initial number modi
                                             if (y0 < gridDimensionY - 2)
                                             {
@@ -124,28 +123,28 @@ namespace OnlyOne
                                                 // column.
                                                 if (x0 < gridDimensionX - 2 && isHide[x0 + 2, y0] && isHide[x0, y0 + 2] && !isHide[x0 + 2, y0 + 2])
                                                 {
-                                                    dim_flg1 = dim_flg2 = true;
+                                                    rowFree = columnFree = true;
                                                     try
                                                     {
                                                         for (x = 0; x < gridDimensionX; x++)
                                                         {
-                                                            if (!isHide[x, y0 + 2] && x != x0 + 2 && !currentData[x, y0 + 2].Equals(string.Empty) && r_hide == int.Parse(currentData[x, y0 + 2]))
+                                                            if (!isHide[x, y0 + 2] && x != x0 + 2 && !currentData[x, y0 + 2].Equals(string.Empty) && number == int.Parse(currentData[x, y0 + 2]))
                                                             {
-                                                                dim_flg1 = false;
+                                                                rowFree = false;
                                                                 break;
                                                             }
                                                         }
                                                         for (y = 0; y < gridDimensionY; y++)
                                                         {
-                                                            if (!isHide[x0 + 2, y] && y != y0 + 2 && !currentData[x0 + 2, y].Equals(string.Empty) && r_hide == int.Parse(currentData[x0 + 2, y]))
+                                                            if (!isHide[x0 + 2, y] && y != y0 + 2 && !currentData[x0 + 2, y].Equals(string.Empty) && number == int.Parse(currentData[x0 + 2, y]))
                                                             {
-                                                                dim_flg2 = false;
+                                                                columnFree = false;
                                                                 break;
                                                             }
                                                         }
-                                                        if (dim_flg1)
+                                                        if (rowFree)
                                                         {
-                                                            if (dim_flg2)
+                                                            if (columnFree)
                                                             {
                                                                 if (rand.Next(2) == 1)
                                                                     currentData[x0 + 2, y0 + 2] = currentData[x0, y0];
@@ -159,28 +158,28 @@ namespace OnlyOne
                                                 // bounds.
                                                 if (x0 > 1 && isHide[x0 - 2, y0] && isHide[x0, y0 + 2] && !isHide[x0 - 2, y0 + 2])
                                                 {
-                                                    dim_flg1 = dim_flg2 = true;
+                                                    rowFree = columnFree = true;
                                                     try
                                                     {
                                                         for (x = 0; x < gridDimensionX; x++)
                                                         {
-                                                            if (!isHide[x, y0 + 2] && x != x0 - 2 && !currentData[x, y0 + 2].Equals(string.Empty) && r_hide == int.Parse(currentData[x, y0 + 2]))
+                                                            if (!isHide[x, y0 + 2] && x != x0 - 2 && !currentData[x, y0 + 2].Equals(string.Empty) && number == int.Parse(currentData[x, y0 + 2]))
                                                             {
-                                                                dim_flg1 = false;
+                                                                rowFree = false;
                                                                 break;
                                                             }
                                                         }
                                                         for (y = 0; y < gridDimensionY; y++)
                                                         {
-                                                            if (!isHide[x0 - 2, y] && y != y0 + 2 && !currentData[x0 - 2, y].Equals(string.Empty) && r_hide == int.Parse(currentData[x0 - 2, y]))
+                                                            if (!isHide[x0 - 2, y] && y != y0 + 2 && !currentData[x0 - 2, y].Equals(string.Empty) && number == int.Parse(currentData[x0 - 2, y]))
                                                             {
-                                                                dim_flg2 = false;
+                                                                columnFree = false;
                                                                 break;
                                                             }
                                                         }
-                                                        if (dim_flg1)
+                                                        if (rowFree)
                                                         {
-                                                            if (dim_flg2)
+                                                            if (columnFree)
                                                             {
                                                                 if (rand.Next(2) == 1)
                                                                     currentData[x0 - 2, y0 + 2] = currentData[x0, y0];
@@ -199,17 +198,17 @@ namespace OnlyOne
                                 catch (Exception)
                                 {
                                     // if there is no enough numbers,then retry from the first step
-                                    solved = true;
+                                    failed = true;
                                     break;
                                 }
                             }
                             // forcibly move to the outside of the loop
-                            if (solved || quitProcess)
+                            if (failed || quitProcess)
                                 break;
                         }
                     }
                     // forcibly move to the outside of the loop
-                    if (solved || quitProcess)
+                    if (failed || quitProcess)
                         break;
                 }
                 // Checked before the fill phase so a stopped run returns without touching the
@@ -218,7 +217,7 @@ namespace OnlyOne
                     return false;
                 // if there is no enough numbers,
                 // fill in the blank space next to the same numbers to the same numbers
-                if (!solved)
+                if (!failed)
                 {
                     for (y = 0; y < gridDimensionY; y++)
                     {
@@ -228,7 +227,7 @@ namespace OnlyOne
                                 break;
                             if (currentData[x, y].Equals(string.Empty))
                             {
-                                dim_flg1 = false;
+                                canCopy = false;
                                 // for right
                                 for (int x0 = 0; x0 < gridDimensionX; x0++)
                                 {
@@ -244,9 +243,9 @@ namespace OnlyOne
                                         // When IsClosedRoute returns true for the trial layout,
                                         // the hidden cell copies the number from that row
                                         // position.
-                                        dim_flg1 = IsClosedRoute();
+                                        canCopy = IsClosedRoute();
                                         isHide[x0, y] = false;
-                                        if (dim_flg1)
+                                        if (canCopy)
                                         {
                                             currentData[x, y] = currentData[x0, y];
                                             break;
@@ -256,9 +255,9 @@ namespace OnlyOne
                                             // If the trial fails, FreeCell decides on the same
                                             // trial layout whether the copy is still allowed.
                                             isHide[x0, y] = true;
-                                            dim_flg1 = FreeCell(x, y);
+                                            canCopy = FreeCell(x, y);
                                             isHide[x0, y] = false;
-                                            if (dim_flg1)
+                                            if (canCopy)
                                             {
                                                 currentData[x, y] = currentData[x0, y];
                                                 break;
@@ -266,7 +265,7 @@ namespace OnlyOne
                                         }
                                     }
                                 }
-                                if (!dim_flg1)
+                                if (!canCopy)
                                 {
                                     // for down
                                     for (int y0 = 0; y0 < gridDimensionY; y0++)
@@ -277,9 +276,9 @@ namespace OnlyOne
                                 && y0 > 0 && !isHide[x, y0 - 1] && y0 < gridDimensionY - 1 && !isHide[x, y0 + 1])
                                         {
                                             isHide[x, y0] = true;
-                                            dim_flg1 = IsClosedRoute();
+                                            canCopy = IsClosedRoute();
                                             isHide[x, y0] = false;
-                                            if (dim_flg1)
+                                            if (canCopy)
                                             {
                                                 currentData[x, y] = currentData[x, y0];
                                                 break;
@@ -287,9 +286,9 @@ namespace OnlyOne
                                             else
                                             {
                                                 isHide[x, y0] = true;
-                                                dim_flg1 = FreeCell(x, y);
+                                                canCopy = FreeCell(x, y);
                                                 isHide[x, y0] = false;
-                                                if (dim_flg1)
+                                                if (canCopy)
                                                 {
                                                     currentData[x, y] = currentData[x, y0];
                                                     break;
@@ -299,7 +298,7 @@ namespace OnlyOne
                                     }
 
                                     // set pattern for detecting diagonal space
-                                    if (!dim_flg1)
+                                    if (!canCopy)
                                     {
                                         // Fallback when no row or column source was found: try the
                                         // diagonal ring pattern seeded earlier.
@@ -336,17 +335,16 @@ namespace OnlyOne
                                                     isHide[x + 1, y + 1] = false;
                                                     isHide[x + 1, y] = true;
                                                     isHide[x, y + 1] = true;
-                                                    dim_flg1 = IsClosedRoute();
+                                                    canCopy = IsClosedRoute();
                                                     isHide[x, y] = true;
                                                     isHide[x + 1, y + 1] = true;
                                                     isHide[x + 1, y] = false;
                                                     isHide[x, y + 1] = false;
-                                                    if (dim_flg1)
+                                                    if (canCopy)
                                                     {
                                                         // A random choice between row and column copy keeps
                                                         // the generated grids varied.
-                                                        cnt1 = rand.Next(2);
-                                                        if (cnt1 == 0)
+                                                        if (rand.Next(2) == 0)
                                                         {
                                                             currentData[x, y] = currentData[x + 1, y];
                                                             currentData[x + 1, y + 1] = currentData[x, y + 1];
@@ -367,15 +365,14 @@ namespace OnlyOne
                                                     isHide[x - 1, y + 1] = false;
                                                     isHide[x - 1, y] = true;
                                                     isHide[x, y + 1] = true;
-                                                    dim_flg1 = IsClosedRoute();
+                                                    canCopy = IsClosedRoute();
                                                     isHide[x, y] = true;
                                                     isHide[x - 1, y + 1] = true;
                                                     isHide[x - 1, y] = false;
                                                     isHide[x, y + 1] = false;
-                                                    if (dim_flg1)
+                                                    if (canCopy)
                                                     {
-                                                        cnt1 = rand.Next(2);
-                                                        if (cnt1 == 0)
+                                                        if (rand.Next(2) == 0)
                                                         {
                                                             currentData[x, y] = currentData[x - 1, y];
                                                             currentData[x - 1, y + 1] = currentData[x, y + 1];
@@ -399,15 +396,14 @@ namespace OnlyOne
                                                     isHide[x + 1, y - 1] = false;
                                                     isHide[x, y - 1] = true;
                                                     isHide[x + 1, y] = true;
-                                                    dim_flg1 = IsClosedRoute();
+                                                    canCopy = IsClosedRoute();
                                                     isHide[x, y] = true;
                                                     isHide[x + 1, y - 1] = true;
                                                     isHide[x, y - 1] = false;
                                                     isHide[x + 1, y] = false;
-                                                    if (dim_flg1)
+                                                    if (canCopy)
                                                     {
-                                                        cnt1 = rand.Next(2);
-                                                        if (cnt1 == 0)
+                                                        if (rand.Next(2) == 0)
                                                         {
                                                             currentData[x, y] = currentData[x + 1, y];
                                                             currentData[x + 1, y - 1] = currentData[x, y - 1];
@@ -426,15 +422,14 @@ namespace OnlyOne
                                                     isHide[x - 1, y - 1] = false;
                                                     isHide[x, y - 1] = true;
                                                     isHide[x - 1, y] = true;
-                                                    dim_flg1 = IsClosedRoute();
+                                                    canCopy = IsClosedRoute();
                                                     isHide[x, y] = true;
                                                     isHide[x - 1, y - 1] = true;
                                                     isHide[x, y - 1] = false;
                                                     isHide[x - 1, y] = false;
-                                                    if (dim_flg1)
+                                                    if (canCopy)
                                                     {
-                                                        cnt1 = rand.Next(2);
-                                                        if (cnt1 == 0)
+                                                        if (rand.Next(2) == 0)
                                                         {
                                                             currentData[x, y] = currentData[x - 1, y];
                                                             currentData[x - 1, y - 1] = currentData[x, y - 1];
@@ -537,18 +532,18 @@ namespace OnlyOne
                                 break;
                             if (currentData[x, y].Equals(string.Empty))
                             {
-                                lst_number.Clear();
-                                for (cnt1 = 0; cnt1 < gridDimensionX; cnt1++)
+                                lineNumbers.Clear();
+                                for (int i = 0; i < gridDimensionX; i++)
                                 {
                                     // Open cells that are still empty add an empty string to the
                                     // list; it never matches a drawn number.
-                                    if (!isHide[cnt1, y])
-                                        lst_number.Add(currentData[cnt1, y]);
+                                    if (!isHide[i, y])
+                                        lineNumbers.Add(currentData[i, y]);
                                 }
-                                for (cnt1 = 0; cnt1 < gridDimensionY; cnt1++)
+                                for (int i = 0; i < gridDimensionY; i++)
                                 {
-                                    if (!isHide[x, cnt1])
-                                        lst_number.Add(currentData[x, cnt1]);
+                                    if (!isHide[x, i])
+                                        lineNumbers.Add(currentData[x, i]);
                                 }
                                 // Repeats until the draw is in the list. If the list holds no
                                 // number, only quitProcess ends the loop.
@@ -556,12 +551,12 @@ namespace OnlyOne
                                 {
                                     if (quitProcess)
                                         break;
-                                    r_hide = rand.Next(maxDimension) + 1;
-                                } while (lst_number.IndexOf(r_hide.ToString()) == -1);
+                                    number = rand.Next(maxDimension) + 1;
+                                } while (lineNumbers.IndexOf(number.ToString()) == -1);
                                 if (quitProcess)
                                     break;
                                 // provisionally allocating a random number
-                                currentData[x, y] = r_hide.ToString();
+                                currentData[x, y] = number.ToString();
                             }
                         }
                         if (quitProcess)
@@ -569,10 +564,10 @@ namespace OnlyOne
                     }
 
                     // generating combinatorial algorithm
-                    var lst = new List<int[]>();
-                    // cnt1 counts the cells that were hidden; cnt2 counts the cells re-hidden by
-                    // the solver. The pass succeeds only when both counts meet.
-                    cnt1 = cnt2 = 0;
+                    var cells = new List<int[]>();
+                    // hiddenCount counts the cells that were hidden; shadedCount counts the cells
+                    // re-hidden by the solver. The pass succeeds only when both counts meet.
+                    hiddenCount = shadedCount = 0;
                     for (y = 0; y < gridDimensionY; y++)
                     {
                         for (x = 0; x < gridDimensionX; x++)
@@ -583,7 +578,7 @@ namespace OnlyOne
                             {
                                 // retentions without hiding
                                 isHide[x, y] = false;
-                                cnt1++;
+                                hiddenCount++;
                             }
                         }
                     }
@@ -593,13 +588,13 @@ namespace OnlyOne
                     {
                         // NextSolution returns cells that must be hidden by deduction; all of them
                         // are hidden at once.
-                        lst = NextSolution();
-                        if (lst.Count > 0)
+                        cells = NextSolution();
+                        if (cells.Count > 0)
                         {
-                            for (int i = 0; i < lst.Count; i++)
+                            for (int i = 0; i < cells.Count; i++)
                             {
-                                isHide[lst[i][0], lst[i][1]] = true;
-                                cnt2++;
+                                isHide[cells[i][0], cells[i][1]] = true;
+                                shadedCount++;
                             }
                         }
                         else
@@ -607,50 +602,50 @@ namespace OnlyOne
                             // The trial solve may change isHide, so it is saved in orgHide and
                             // restored afterwards.
                             Array.Copy(isHide, orgHide, isHide.Length);
-                            lst = IterativelySolvePuzzle(); 
+                            cells = IterativelySolvePuzzle(); 
                             Array.Copy(orgHide, isHide, orgHide.Length);
                             // Guessing is accepted only when exactly one cell is left and FreeCell
                             // allows it; any other result means the puzzle cannot be pinned down,
                             // and the pass is rejected.
-                            if (lst.Count == 1 && FreeCell(lst[0][0], lst[0][1]))
+                            if (cells.Count == 1 && FreeCell(cells[0][0], cells[0][1]))
                             {
-                                isHide[lst[0][0], lst[0][1]] = true;
-                                cnt2++;
+                                isHide[cells[0][0], cells[0][1]] = true;
+                                shadedCount++;
                             }
                             else
                             {
-                                solved = true;
+                                failed = true;
                                 break;
                             }
                         }
-                    } while (cnt2 < cnt1);
+                    } while (shadedCount < hiddenCount);
 
                     // verification
-                    if (!solved && !IsAllSolved())
-                        solved = true;
+                    if (!failed && !IsAllSolved())
+                        failed = true;
                     // Mode 2 also requires the solver to reach exactly the starting layout; any
                     // cell that differs fails the pass.
-                    if (placeMode == 2 && !solved)
+                    if (placeMode == 2 && !failed)
                     {
                         for (y = 0; y < gridDimensionY; y++)
                         {
                             for (x = 0; x < gridDimensionX; x++)
                             {
-                                if (!solHide[x, y].Equals(isHide[x, y]))
+                                if (!savedHide[x, y].Equals(isHide[x, y]))
                                 {
-                                    solved = true;
+                                    failed = true;
                                     break;
                                 }
                             }
-                            if (solved)
+                            if (failed)
                                 break;
                         }
                     }
                     // The starting layout is restored on success or failure, so isHide leaves this
                     // method as it came in.
-                    Array.Copy(solHide, isHide, solHide.Length);
+                    Array.Copy(savedHide, isHide, savedHide.Length);
 
-                    if (!solved)
+                    if (!failed)
                         break;
                 }
             }
@@ -661,7 +656,7 @@ namespace OnlyOne
         /// <summary>Set initial pattern</summary>
         private void SetInitialPattern()
         {
-            bool rtnVal;
+            bool rejected;
             int rndNum;
             // maxDimension / 2 splits the random draw below into three bands. Example:
             // maxDimension 6 gives 0..2 "hide", 3..4 "hide if pattern", 5 "special".
@@ -679,7 +674,7 @@ namespace OnlyOne
                         orgPoint = new Point(x, y);
 
                         // detecting initial number contiguous space(for the existing data)
-                        rtnVal = false;
+                        rejected = false;
                         routeData.Clear();
                         routeData.Add(orgPoint);
                         // turnOver counts recursive steps; IsIsolated treats more than
@@ -688,10 +683,10 @@ namespace OnlyOne
                         // The cell is hidden only for the isolation test and shown again right
                         // after, whatever the outcome.
                         isHide[x, y] = true;
-                        IsIsolated(ref rtnVal, orgPoint, new Point(-1, -1));
+                        IsIsolated(ref rejected, orgPoint, new Point(-1, -1));
                         isHide[x, y] = false;
 
-                        if (!rtnVal)
+                        if (!rejected)
                         {
                             // detecting separated number diagonal space
                             routeData.Clear();
@@ -704,9 +699,9 @@ namespace OnlyOne
                             else
                                 halfClosed = false;
                             turnOver = 0;
-                            IsClosedChain(ref rtnVal, orgPoint, new Point(-1, -1));
+                            IsClosedChain(ref rejected, orgPoint, new Point(-1, -1));
 
-                            if (!rtnVal)
+                            if (!rejected)
                             {
                                 rndNum = rand.Next(maxDimension);
                                 // Lower band: hide without further conditions.
@@ -784,95 +779,95 @@ namespace OnlyOne
             if (isolate)
                 return;
 
-            var lst = new List<Point>();
+            var next = new List<Point>();
 
             // left up
             if (pts.X > 0 && pts.Y > 0 && isHide[pts.X - 1, pts.Y - 1])
             {
-                var pt_UpLeft = new Point(pts.X - 1, pts.Y - 1);
+                var upLeft = new Point(pts.X - 1, pts.Y - 1);
                 // Skipping the cell just came from stops the walk from bouncing straight back; any
                 // other route back to orgPoint closes a ring.
-                if (!pt_UpLeft.Equals(pts0))
+                if (!upLeft.Equals(pts0))
                 {
-                    if (pt_UpLeft.Equals(orgPoint))
+                    if (upLeft.Equals(orgPoint))
                     {
                         isolate = true;
                     }
-                    lst.Add(pt_UpLeft);
+                    next.Add(upLeft);
                 }
             }
 
             // right up
             if (pts.X < gridDimensionX - 1 && pts.Y > 0 && isHide[pts.X + 1, pts.Y - 1])
             {
-                var pt_UpRight = new Point(pts.X + 1, pts.Y - 1);
-                if (!pt_UpRight.Equals(pts0))
+                var upRight = new Point(pts.X + 1, pts.Y - 1);
+                if (!upRight.Equals(pts0))
                 {
-                    if (pt_UpRight.Equals(orgPoint))
+                    if (upRight.Equals(orgPoint))
                     {
                         isolate = true;
                     }
-                    lst.Add(pt_UpRight);
+                    next.Add(upRight);
                 }
             }
 
             // right down
             if (pts.X < gridDimensionX - 1 && pts.Y < gridDimensionY - 1 && isHide[pts.X + 1, pts.Y + 1])
             {
-                var pt_DownRight = new Point(pts.X + 1, pts.Y + 1);
-                if (!pt_DownRight.Equals(pts0))
+                var downRight = new Point(pts.X + 1, pts.Y + 1);
+                if (!downRight.Equals(pts0))
                 {
-                    if (pt_DownRight.Equals(orgPoint))
+                    if (downRight.Equals(orgPoint))
                     {
                         isolate = true;
                     }
-                    lst.Add(pt_DownRight);
+                    next.Add(downRight);
                 }
             }
 
             // left down
             if (pts.X > 0 && pts.Y < gridDimensionY - 1 && isHide[pts.X - 1, pts.Y + 1])
             {
-                var pt_DownLeft = new Point(pts.X - 1, pts.Y + 1);
-                if (!pt_DownLeft.Equals(pts0))
+                var downLeft = new Point(pts.X - 1, pts.Y + 1);
+                if (!downLeft.Equals(pts0))
                 {
-                    if (pt_DownLeft.Equals(orgPoint))
+                    if (downLeft.Equals(orgPoint))
                     {
                         isolate = true;
                     }
-                    lst.Add(pt_DownLeft);
+                    next.Add(downLeft);
                 }
             }
 
             // All neighbours are recorded before any recursion so the deeper LocalIsolate checks
             // see the whole frontier.
-            for (int i = 0; i < lst.Count; i++)
+            for (int i = 0; i < next.Count; i++)
             {
                 // routeData only records visited cells without duplicates. It does not stop the
                 // walk from revisiting cells, so the turnOver limit is what ends it.
-                if (routeData.IndexOf(lst[i]) == -1)
-                    routeData.Add(lst[i]);
+                if (routeData.IndexOf(next[i]) == -1)
+                    routeData.Add(next[i]);
             }
-            for (int i = 0; i < lst.Count; i++)
+            for (int i = 0; i < next.Count; i++)
             {
                 if (isolate)
                 {
-                    lst.Clear();
+                    next.Clear();
                     return;
                 }
-                IsIsolated(ref isolate, lst[i], pts);
+                IsIsolated(ref isolate, next[i], pts);
             }
         }
 
         /// <summary>Detects that there are no cells separated in the diagonal direction from during checking route</summary>
-        private void IsClosedChain(ref bool isclosed, Point pt, Point pt0)
+        private void IsClosedChain(ref bool isClosed, Point pt, Point pt0)
         {
-            if (isclosed)
+            if (isClosed)
                 return;
             turnOver++;
             if (turnOver > gridDimensionX * gridDimensionY)
             {
-                isclosed = true;
+                isClosed = true;
                 return;
             }
 
@@ -882,121 +877,121 @@ namespace OnlyOne
                 {
                     if (LocalIsolate(routeData[j].X, routeData[j].Y))
                     {
-                        isclosed = true;
+                        isClosed = true;
                         break;
                     }
                 }
             }
             catch (Exception)
             {
-                isclosed = true;
+                isClosed = true;
             }
-            if (isclosed)
+            if (isClosed)
                 return;
 
-            var lst = new List<Point>();
+            var next = new List<Point>();
 
             // left up
             if (pt.X > 0 && pt.Y > 0 && isHide[pt.X - 1, pt.Y - 1])
             {
-                var pt_UpLeft = new Point(pt.X - 1, pt.Y - 1);
-                if (!pt_UpLeft.Equals(pt0))
+                var upLeft = new Point(pt.X - 1, pt.Y - 1);
+                if (!upLeft.Equals(pt0))
                 {
                     // The first border touch only sets halfClosed; a second touch anywhere in the
-                    // walk sets isclosed. halfClosed is shared by the whole walk, so the caller
+                    // walk sets isClosed. halfClosed is shared by the whole walk, so the caller
                     // must reset it before each call.
-                    if (pt_UpLeft.X == 0 || pt_UpLeft.Y == 0)
+                    if (upLeft.X == 0 || upLeft.Y == 0)
                     {
                         if (!halfClosed)
                             halfClosed = true;
                         else
-                            isclosed = true;
+                            isClosed = true;
                     }
-                    if (pt_UpLeft.Equals(orgPoint))
+                    if (upLeft.Equals(orgPoint))
                     {
-                        isclosed = true;
+                        isClosed = true;
                     }
-                    lst.Add(pt_UpLeft);
+                    next.Add(upLeft);
                 }
             }
 
             // right up
             if (pt.X < gridDimensionX - 1 && pt.Y > 0 && isHide[pt.X + 1, pt.Y - 1])
             {
-                var pt_UpRight = new Point(pt.X + 1, pt.Y - 1);
-                if (!pt_UpRight.Equals(pt0))
+                var upRight = new Point(pt.X + 1, pt.Y - 1);
+                if (!upRight.Equals(pt0))
                 {
-                    if (pt_UpRight.X == gridDimensionX - 1 || pt_UpRight.Y == 0)
+                    if (upRight.X == gridDimensionX - 1 || upRight.Y == 0)
                     {
                         if (!halfClosed)
                             halfClosed = true;
                         else
-                            isclosed = true;
+                            isClosed = true;
                     }
-                    if (pt_UpRight.Equals(orgPoint))
+                    if (upRight.Equals(orgPoint))
                     {
-                        isclosed = true;
+                        isClosed = true;
                     }
-                    lst.Add(pt_UpRight);
+                    next.Add(upRight);
                 }
             }
 
             // right down
             if (pt.X < gridDimensionX - 1 && pt.Y < gridDimensionY - 1 && isHide[pt.X + 1, pt.Y + 1])
             {
-                var pt_DownRight = new Point(pt.X + 1, pt.Y + 1);
-                if (!pt_DownRight.Equals(pt0))
+                var downRight = new Point(pt.X + 1, pt.Y + 1);
+                if (!downRight.Equals(pt0))
                 {
-                    if (pt_DownRight.X == gridDimensionX - 1 || pt_DownRight.Y == gridDimensionY - 1)
+                    if (downRight.X == gridDimensionX - 1 || downRight.Y == gridDimensionY - 1)
                     {
                         if (!halfClosed)
                             halfClosed = true;
                         else
-                            isclosed = true;
+                            isClosed = true;
                     }
-                    if (pt_DownRight.Equals(orgPoint))
+                    if (downRight.Equals(orgPoint))
                     {
-                        isclosed = true;
+                        isClosed = true;
                     }
-                    lst.Add(pt_DownRight);
+                    next.Add(downRight);
                 }
             }
 
             // left down
             if (pt.X > 0 && pt.Y < gridDimensionY - 1 && isHide[pt.X - 1, pt.Y + 1])
             {
-                var pt_DownLeft = new Point(pt.X - 1, pt.Y + 1);
-                if (!pt_DownLeft.Equals(pt0))
+                var downLeft = new Point(pt.X - 1, pt.Y + 1);
+                if (!downLeft.Equals(pt0))
                 {
-                    if (pt_DownLeft.X == 0 || pt_DownLeft.Y == gridDimensionY - 1)
+                    if (downLeft.X == 0 || downLeft.Y == gridDimensionY - 1)
                     {
                         if (!halfClosed)
                             halfClosed = true;
                         else
-                            isclosed = true;
+                            isClosed = true;
                     }
 
-                    if (pt_DownLeft.Equals(orgPoint))
+                    if (downLeft.Equals(orgPoint))
                     {
-                        isclosed = true;
+                        isClosed = true;
                     }
-                    lst.Add(pt_DownLeft);
+                    next.Add(downLeft);
                 }
             }
 
-            for (int i = 0; i < lst.Count; i++)
+            for (int i = 0; i < next.Count; i++)
             {
-                if (routeData.IndexOf(lst[i]) == -1)
-                    routeData.Add(lst[i]);
+                if (routeData.IndexOf(next[i]) == -1)
+                    routeData.Add(next[i]);
             }
-            for (int i = 0; i < lst.Count; i++)
+            for (int i = 0; i < next.Count; i++)
             {
-                if (isclosed)
+                if (isClosed)
                 {
-                    lst.Clear();
+                    next.Clear();
                     return;
                 }
-                IsClosedChain(ref isclosed, lst[i], pt);
+                IsClosedChain(ref isClosed, next[i], pt);
             }
         }
     }
