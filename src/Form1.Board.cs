@@ -449,7 +449,7 @@ namespace OnlyOne
             int buttonNumber = 0;
             foreach (Button control in this.button)
             {
-                if (control.Equals((Button)sender))
+                if (control.Equals(sender))
                     break;
                 else
                     buttonNumber++;
@@ -506,7 +506,7 @@ namespace OnlyOne
             double width = (385 * gridDimensionX) / 10;
             double height = (570 * gridDimensionY) / 10;
 
-            int screenWidth = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width;
+            int screenWidth = Screen.PrimaryScreen.Bounds.Width;
             formWidth = (width < screenWidth ? width : screenWidth);
             // Height is cut by the same factor as width, keeping the ratio.
             formHeight = (height < screenWidth * height / width ? height : screenWidth * height / width);
@@ -558,10 +558,10 @@ namespace OnlyOne
             this.canvas = new PictureBox();
             
             // Two spare pixels hold the one pixel offset and the outline drawn around the grid.
-            this.canvas.ClientSize = new System.Drawing.Size((int)(gridDimensionX * cellSize) + 2, (int)(gridDimensionY * cellSize) + 2);
+            this.canvas.ClientSize = new Size((int)(gridDimensionX * cellSize) + 2, (int)(gridDimensionY * cellSize) + 2);
             this.canvas.Location = new Point((int)((formWidth - this.canvas.Width) * 0.5), (int)hpos);
 
-            Font font = new Font("MS UI Gothic", (float)f, System.Drawing.FontStyle.Bold, GraphicsUnit.Point, 128);
+            Font font = new Font("MS UI Gothic", (float)f, FontStyle.Bold, GraphicsUnit.Point, 128);
             for (int i = 0; i < textBox.Length; i++)
             {
                 int xPos = i % gridDimensionX;
@@ -588,7 +588,7 @@ namespace OnlyOne
                 {
                     width = textBox[i - 1].Right;
                 }
-                textBox[i].Location = new System.Drawing.Point((int)width, (int)hpos);
+                textBox[i].Location = new Point((int)width, (int)hpos);
                 textBox[i].BackColor = Color.Transparent;
                 this.canvas.Controls.Add(textBox[i]);
             }
@@ -597,15 +597,15 @@ namespace OnlyOne
 
             width = button[0].Width + button[1].Width + button[2].Width + 2 * wpos;
             hpos = this.canvas.Bottom + wpos;
-            button[0].Location = new System.Drawing.Point((int)((formWidth - width) / 2), (int)hpos);
+            button[0].Location = new Point((int)((formWidth - width) / 2), (int)hpos);
             for (int i = 1; i < 3; i++)
-                button[i].Location = new System.Drawing.Point(button[i - 1].Right + (int)wpos, (int)hpos);
+                button[i].Location = new Point(button[i - 1].Right + (int)wpos, (int)hpos);
 
             width = button[4].Width + button[5].Width + button[6].Width + 2 * wpos;
             hpos += (int)(1.3f * buttonHeight);
-            button[4].Location = new System.Drawing.Point((int)((formWidth - width) / 2), (int)hpos);
+            button[4].Location = new Point((int)((formWidth - width) / 2), (int)hpos);
             for (int i = 5; i < 7; i++)
-                button[i].Location = new System.Drawing.Point(button[i - 1].Right + (int)wpos, (int)hpos);
+                button[i].Location = new Point(button[i - 1].Right + (int)wpos, (int)hpos);
 
             for (int i = 0; i < button.Length; i++)
             {
@@ -615,10 +615,10 @@ namespace OnlyOne
                 else
                     this.Controls.Add(button[i]);
             }
-            this.ClientSize = new System.Drawing.Size((int)formWidth, (int)formHeight);
+            this.ClientSize = new Size((int)formWidth, (int)formHeight);
             cvMode = cvModeNow;
 
-            this.Cursor = System.Windows.Forms.Cursors.Arrow;
+            this.Cursor = Cursors.Arrow;
 
             Bitmap image = new Bitmap(canvas.Width, canvas.Height);
             gr = Graphics.FromImage(image);
@@ -667,23 +667,23 @@ namespace OnlyOne
         {
             try
             {
-                if (po.Equals(System.Drawing.PointF.Empty))
+                if (po.Equals(PointF.Empty))
                 {
                     for (int i = 1; i < gridDimensionY; i++)
-                        gr.DrawLine(new Pen(System.Drawing.SystemColors.WindowFrame), po.X, (po.Y + i * (int)this.cellSize + 1), po.X + (int)(gridDimensionX * this.cellSize) - 1, po.Y + i * (int)this.cellSize + 1);
+                        gr.DrawLine(new Pen(SystemColors.WindowFrame), po.X, (po.Y + i * (int)this.cellSize + 1), po.X + (int)(gridDimensionX * this.cellSize) - 1, po.Y + i * (int)this.cellSize + 1);
                     for (int i = 1; i < gridDimensionX; i++)
-                        gr.DrawLine(new Pen(System.Drawing.SystemColors.WindowFrame), (po.X + i * (int)this.cellSize + 1), po.Y + 1, po.X + i * (int)this.cellSize + 1, po.Y + (int)(gridDimensionY * cellSize));
+                        gr.DrawLine(new Pen(SystemColors.WindowFrame), (po.X + i * (int)this.cellSize + 1), po.Y + 1, po.X + i * (int)this.cellSize + 1, po.Y + (int)(gridDimensionY * cellSize));
 
-                    gr.DrawRectangle(new Pen(SystemColors.WindowText, 2), new System.Drawing.Rectangle((int)po.X + 1, (int)po.Y + 1, (int)cellSize * gridDimensionX, (int)cellSize * gridDimensionY));
+                    gr.DrawRectangle(new Pen(SystemColors.WindowText, 2), new Rectangle((int)po.X + 1, (int)po.Y + 1, (int)cellSize * gridDimensionX, (int)cellSize * gridDimensionY));
                 }
                 else
                 {
                     for (int i = 1; i < gridDimensionY; i++)
-                        gr.DrawLine(new Pen(System.Drawing.SystemColors.WindowFrame), po.X, (po.Y + i * (int)this.cellSize), po.X + (int)(gridDimensionX * this.cellSize), po.Y + i * (int)this.cellSize);
+                        gr.DrawLine(new Pen(SystemColors.WindowFrame), po.X, (po.Y + i * (int)this.cellSize), po.X + (int)(gridDimensionX * this.cellSize), po.Y + i * (int)this.cellSize);
                     for (int i = 1; i < gridDimensionX; i++)
-                        gr.DrawLine(new Pen(System.Drawing.SystemColors.WindowFrame), (po.X + i * (int)this.cellSize), po.Y, po.X + i * (int)this.cellSize, po.Y + (int)(gridDimensionY * cellSize));
+                        gr.DrawLine(new Pen(SystemColors.WindowFrame), (po.X + i * (int)this.cellSize), po.Y, po.X + i * (int)this.cellSize, po.Y + (int)(gridDimensionY * cellSize));
 
-                    gr.DrawRectangle(new Pen(SystemColors.WindowText, 2), new System.Drawing.Rectangle((int)po.X, (int)po.Y, (int)cellSize * gridDimensionX, (int)cellSize * gridDimensionY));
+                    gr.DrawRectangle(new Pen(SystemColors.WindowText, 2), new Rectangle((int)po.X, (int)po.Y, (int)cellSize * gridDimensionX, (int)cellSize * gridDimensionY));
 
                     int index;
                     for (int i = 0; i < gridDimensionY; i++)
@@ -715,7 +715,7 @@ namespace OnlyOne
         /// </summary>
         public bool QuitProcess(bool exit)
         {
-            this.Cursor = System.Windows.Forms.Cursors.Arrow;
+            this.Cursor = Cursors.Arrow;
             if (exit)
             {
                 if (!saveData)

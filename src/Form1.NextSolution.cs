@@ -1,15 +1,14 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows.Forms;
 using System.Drawing;
 
 namespace OnlyOne
 {
-    public partial class Form1 : System.Windows.Forms.Form
+    public partial class Form1 : Form
     {
         //缩放提示
-        private System.Collections.Generic.List<int[]> NextSolution()
+        private List<int[]> NextSolution()
         {
             int col;
             int row;
@@ -23,10 +22,10 @@ namespace OnlyOne
             // Pairs collected by the first two passes: removing either tile alone keeps the route
             // open, but removing both closes it. The later passes read this list, so the row and
             // column passes must run before them.
-            System.Collections.Generic.List<Point[]> closedPairs = new System.Collections.Generic.List<Point[]>();
-            System.Collections.Generic.List<int[]> hint = new System.Collections.Generic.List<int[]>();
-            System.Collections.Generic.List<int> candidates = new System.Collections.Generic.List<int>();
-            System.Collections.Generic.List<int> blocked = new System.Collections.Generic.List<int>();
+            List<Point[]> closedPairs = new List<Point[]>();
+            List<int[]> hint = new List<int[]>();
+            List<int> candidates = new List<int>();
+            List<int> blocked = new List<int>();
 
             for (int y = 0; y < this.gridDimensionY; y++)
             {
@@ -333,7 +332,7 @@ namespace OnlyOne
                         this.isHide[x + 2, y + 1] = false;
                         // The first zigzag leaves the route open while the opposite one closes it,
                         // so the first zigzag is offered.
-                        if (!firstClosed && secondClosed != false)
+                        if (!firstClosed && secondClosed)
                         {
                             this.isHide[x, y] = true;
                             this.isHide[x + 1, y + 1] = true;
@@ -438,7 +437,7 @@ namespace OnlyOne
                         this.isHide[x + 1, y] = false;
                         this.isHide[x, y + 1] = false;
                         this.isHide[x + 1, y + 2] = false;
-                        if (!firstClosed && secondClosed != false)
+                        if (!firstClosed && secondClosed)
                         {
                             this.isHide[x, y] = true;
                             this.isHide[x + 1, y + 1] = true;
@@ -658,7 +657,7 @@ namespace OnlyOne
                                                         // open combination, or it is the single open one.
                                                         // Both results lead to offering (x+1, y) and (x,
                                                         // y+1).
-                                                        if (firstClosed && !secondClosed && thirdClosed != false && fourthClosed != false || firstClosed && secondClosed != false && thirdClosed != false && !fourthClosed)
+                                                        if (firstClosed && !secondClosed && thirdClosed && fourthClosed || firstClosed && secondClosed && thirdClosed && !fourthClosed)
                                                         {
                                                             if (this.FreeCell(x + 1, y))
                                                             {
@@ -673,7 +672,7 @@ namespace OnlyOne
                                                                 found = true;
                                                             }
                                                         }
-                                                        else if (!firstClosed && secondClosed != false && thirdClosed != false && fourthClosed != false || firstClosed && secondClosed != false && !thirdClosed && fourthClosed != false)
+                                                        else if (!firstClosed && secondClosed && thirdClosed && fourthClosed || firstClosed && secondClosed && !thirdClosed && fourthClosed)
                                                         {
                                                             if (this.FreeCell(x, y))
                                                             {
@@ -781,7 +780,7 @@ namespace OnlyOne
                                     }
                                     else if (!firstClosed)
                                     {
-                                        if (secondClosed != false)
+                                        if (secondClosed)
                                         {
                                             if (this.FreeCell(x, y))
                                             {
@@ -837,7 +836,7 @@ namespace OnlyOne
                             }
                             else if (!firstClosed)
                             {
-                                if (secondClosed != false)
+                                if (secondClosed)
                                 {
                                     if (this.FreeCell(x, y))
                                     {
@@ -1071,7 +1070,7 @@ namespace OnlyOne
                                         // whose first tile has the group's value. The check reads
                                         // currentData at this row, and the pair must lie in this
                                         // row.
-                                        System.Collections.Generic.List<int> pairedCols = new System.Collections.Generic.List<int>();
+                                        List<int> pairedCols = new List<int>();
                                         for (int p = 0; p < closedPairs.Count; p++)
                                         {
                                             if (this.currentData[closedPairs[p][0].X, y].Equals(this.currentData[x, y]) && closedPairs[p][0].Y == closedPairs[p][1].Y && closedPairs[p][0].Y == y)
@@ -1226,7 +1225,7 @@ namespace OnlyOne
                                     hint.Clear();
                                     if (candidates.Count > 2)
                                     {
-                                        System.Collections.Generic.List<int> pairedRows = new System.Collections.Generic.List<int>();
+                                        List<int> pairedRows = new List<int>();
                                         for (int p = 0; p < closedPairs.Count; p++)
                                         {
                                             // The pair counts only if both points sit in column x
@@ -1401,7 +1400,7 @@ namespace OnlyOne
                                                 // This uses the same decision table as the vertical
                                                 // look-ahead: these results offer the left square's
                                                 // anti-diagonal.
-                                                if ((firstClosed && !secondClosed && thirdClosed != false && fourthClosed != false) || (firstClosed && secondClosed != false && thirdClosed != false && !fourthClosed))
+                                                if ((firstClosed && !secondClosed && thirdClosed && fourthClosed) || (firstClosed && secondClosed && thirdClosed && !fourthClosed))
                                                 {
                                                     if (this.FreeCell(x + 1, y))
                                                     {
@@ -1421,7 +1420,7 @@ namespace OnlyOne
                                                 // conditions hold at once, because the first needs
                                                 // firstClosed true and the second needs it false, or
                                                 // both need secondClosed true and thirdClosed false.
-                                                if ((!firstClosed && secondClosed != false && thirdClosed != false && fourthClosed != false) || (firstClosed && secondClosed != false && !thirdClosed && fourthClosed != false))
+                                                if ((!firstClosed && secondClosed && thirdClosed && fourthClosed) || (firstClosed && secondClosed && !thirdClosed && fourthClosed))
                                                 {
                                                     if (this.FreeCell(x, y))
                                                     {
@@ -1463,7 +1462,7 @@ namespace OnlyOne
             }
             // This holds the stored pairs changed during one isolation trial, so exactly those
             // tiles can be reset afterwards.
-            System.Collections.Generic.List<Point[]> savedPairs = new System.Collections.Generic.List<Point[]>();
+            List<Point[]> savedPairs = new List<Point[]>();
             blocked.Clear();
             for (int y = 0; y < this.gridDimensionY; y++)
             {

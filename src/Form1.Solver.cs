@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace OnlyOne
 {
-    public partial class Form1 : System.Windows.Forms.Form
+    public partial class Form1 : Form
     {
         /// <summary>
         /// Repeats forced moves, then single trial moves, until the board is solved or no move can

@@ -95,7 +95,7 @@ namespace OnlyOne
             saveParameter = (bool)Properties.Settings.Default["SaveParameter"];
             Point gridDim = (Point)Properties.Settings.Default["GridDimension"];
             gridDimensionX = gridDim.X;
-            gridDimensionY = ((Point)Properties.Settings.Default["GridDimension"]).Y;
+            gridDimensionY = gridDim.Y;
             backColor = (Color)Properties.Settings.Default["BackColor"];
             lineColor = (Color)Properties.Settings.Default["LineColor"];
             highlightColor = (Color)Properties.Settings.Default["HighlightColor"];
@@ -374,7 +374,7 @@ namespace OnlyOne
 
             // The clicked label is found by reference to get its cell index.
             for (i = 0; i < textBox.Length; i++)
-                if (textBox[i].Equals((Label)sender))
+                if (textBox[i].Equals(sender))
                 {
                     index = i; break;
                 }
@@ -552,7 +552,7 @@ namespace OnlyOne
             // If there is unsaved work, the user must confirm before it is thrown away.
             if (!saveData)
                 if (MessageBox.Show("現在のパズルは破棄されます。よろしいですか？\n自動出題を実行しない場合は「キャンセル」をクリックしてください。", "現パズルの破棄",
-                    MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) != System.Windows.Forms.DialogResult.OK) return;
+                    MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) != DialogResult.OK) return;
             ClearTableModification();
             ResetNumberTable();
             rand = new Random();
