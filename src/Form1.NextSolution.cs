@@ -7,7 +7,8 @@ namespace OnlyOne
 {
     public partial class Form1 : Form
     {
-        //缩放提示
+        // Deduces the next cells to shade. The rules run in turn, and the first that finds any
+        // cell returns them.
         private List<int[]> NextSolution()
         {
             int col;
@@ -173,7 +174,7 @@ namespace OnlyOne
                 return hint;
             }
 
-            //列有相对置0
+            // The same pair test down each column.
             for (int x = 0; x < this.gridDimensionX; x++)
             {
                 for (int y = 0; y < this.gridDimensionY; y++)
@@ -294,7 +295,7 @@ namespace OnlyOne
                 return hint;
             }
 
-            //两行提示(列交叉)
+            // The block rules, tried at each cell in turn.
             for (int y = 0; y < this.gridDimensionY; y++)
             {
                 for (int x = 0; x < this.gridDimensionX; x++)
@@ -508,7 +509,7 @@ namespace OnlyOne
                             break;
                         }
                     }
-                    //单元格内（列交叉）
+                    // A 2x2 square made of two equal pairs.
                     if (y < this.gridDimensionY - 1 && x < this.gridDimensionX - 1)
                     {
                         if ((this.currentData[x + 1, y].Equals(this.currentData[x, y]) && this.currentData[x, y + 1].Equals(this.currentData[x + 1, y + 1]))
@@ -570,7 +571,7 @@ namespace OnlyOne
                                 {
                                     break;
                                 }
-                                //单行（列交叉）折叠
+                                // Look-ahead: a second such square two rows below.
                                 if (y < this.gridDimensionY - 3)
                                 {
                                     int nextRow = y + 2;
@@ -706,7 +707,7 @@ namespace OnlyOne
                             }
                         }
                     }
-                    //一行单元格（列交叉）
+                    // A 2x2 square holding three equal values.
                     if (!this.isHide[x, y] && y < this.gridDimensionY - 1)
                     {
                         // The flag stops the mirrored left-hand check from also running once the
@@ -858,7 +859,6 @@ namespace OnlyOne
                             }
                         }
                     }
-                    //列交叉
                     bool cornerFirstClosed = false;
                     bool cornerSecondClosed = false;
                     // Four equal tiles sit at the corners of a 3x3 area. Each diagonal of corners
@@ -1014,7 +1014,8 @@ namespace OnlyOne
                 return hint;
             }
 
-            //穿越首牌缩放提示
+            // Groups of three or more candidates in a row, split by the stored pairs or by an
+            // adjacent pair.
             for (int y = 0; y < this.gridDimensionY; y++)
             {
                 for (int x = 0; x < this.gridDimensionX; x++)

@@ -372,7 +372,7 @@ namespace OnlyOne
             {
                 for (int x=0; x<gridDimensionX;x++)
                 {
-                    // maskxyは消されているか
+                    // isHide[x, y]で消されているか
                     if (!isHide[x, y])
                     {
                         // 消されていない部分を右へ移動させて

@@ -859,7 +859,10 @@ namespace OnlyOne
             }
         }
 
-        /// <summary>Detects that there are no cells separated in the diagonal direction from during checking route</summary>
+        /// <summary>
+        /// Walks the diagonal chain of shaded cells from pt; isClosed is set when the chain comes
+        /// back to orgPoint or touches the border twice, since either cuts the white cells apart.
+        /// </summary>
         private void IsClosedChain(ref bool isClosed, Point pt, Point pt0)
         {
             if (isClosed)
